@@ -1,7 +1,6 @@
 using UnityEngine;
 using Disney.DMOAnalytics;
 using System.Collections.Generic;
-using About;
 
 public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	private System.DateTime AppStartTime;

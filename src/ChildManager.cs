@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using RamjetModules.RamjetCommon.JSON;
-using RamjetModules.RamjetCommon.Extensions;
-using RamjetModules.RamjetCommon.NativeAccess;
 using System;
 using System.Linq;
 using UnityEngine;

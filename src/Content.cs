@@ -13,7 +13,7 @@ public class Content
     public HashSet<Sticker> Stickers = new HashSet<Sticker>();
     public Pack Pack;
     
-    public string ELVOFENAnalyticsId { 
+    public string DMOAnalyticsId { 
         get { 
             string id = ThumbImage.Substring(ThumbImage.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1); 
 			
@@ -34,12 +34,12 @@ public class Content
 				}
 			}
 			
-			id = Pack.ELVOFENAnalyticsId + "_" + id.ToLowerInvariant();
+			id = Pack.DMOAnalyticsId + "_" + id.ToLowerInvariant();
             return id; 
         } 
     }
 	
-	public string ELVOFENAnalyticsType {
+	public string DMOAnalyticsType {
 		get {
 			switch(Type) {
 				case "whackamole":

@@ -96,7 +96,7 @@ public class ContentLayer : MonoBehaviour
 
 	private void CommonUI_UIActionGenerated (CommonUIController.UIActions action)
 	{
-		if (action == CommonUIController.UIActions.Exit) {
+		if (action == CommonUIController.UIActions.LeaveGame) {
 			SpriteLib.SpriteCache.Instance.Sheets.Clear();
             SoundManager.Instance.PlaySound((int)SoundEffectType.UI_Interface2);
 

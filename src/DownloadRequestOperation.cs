@@ -101,12 +101,12 @@ public class AMPServerManagerDelegateEventArgs : EventArgs
 
 public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 {
-	private ELVOFENAssetManager AmpsAssetManager;
+	private DMOAssetManager AmpsAssetManager;
 	private string fileCode;
 	private Coroutine runner;
 	private WWW Www;
 
-	public UnityAmpsDownloadRequestOperation(ELVOFENAssetManager AmpsAssetManager, string fileCode, string targetFilePath)
+	public UnityAmpsDownloadRequestOperation(DMOAssetManager AmpsAssetManager, string fileCode, string targetFilePath)
 	{
 		this.AmpsAssetManager = AmpsAssetManager;
 		this.fileCode = fileCode;
@@ -197,13 +197,13 @@ public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 
 public class UnityAmpsDownloadRequestOperationWithWebClient : DownloadRequestOperation
 {
-	private ELVOFENAssetManager AmpsAssetManager;
+	private DMOAssetManager AmpsAssetManager;
 	private string fileCode;
 	private Coroutine runner;
 	private WWW Www;
 	private float progress;
 
-	public UnityAmpsDownloadRequestOperationWithWebClient(ELVOFENAssetManager AmpsAssetManager, string fileCode, string targetFilePath)
+	public UnityAmpsDownloadRequestOperationWithWebClient(DMOAssetManager AmpsAssetManager, string fileCode, string targetFilePath)
 	{
 		this.AmpsAssetManager = AmpsAssetManager;
 		this.fileCode = fileCode;

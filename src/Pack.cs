@@ -20,7 +20,7 @@ public class Pack
 	public Child ChildCurrentPack;
 	public HashSet<Content> Content = new HashSet<Content>();
 	
-	public string ELVOFENAnalyticsId { get { return GetELVOFENAnalyticsId(packId); }}
+	public string DMOAnalyticsId { get { return GetDMOAnalyticsId(packId); }}
 	
 	public void InsertObject(Content value, int inContentAtIndex)
 	{
@@ -102,7 +102,7 @@ public class Pack
 		return col;
 	}
 
-	public static string GetELVOFENAnalyticsId(string packID)
+	public static string GetDMOAnalyticsId(string packID)
 	{
 		string id = packID.Substring(packID.LastIndexOf(".") + 1);
 		

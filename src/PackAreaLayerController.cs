@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System.IO;
 
 using UnityEngine.Analytics;
-using Cytera.DMOAnalytics;
+using Disney.DMOAnalytics;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -48,8 +48,8 @@ public class PackAreaLayerController : SceneMonoSingleton<PackAreaLayerControlle
     var dictionary = new System.Collections.Generic.Dictionary<string, object>();
     dictionary.Add("player_id", playerName);
     dictionary.Add("button_pressed", "back");
-    dictionary.Add("from_location", Cytera.DMOAnalytics.Constants.PAGE_VIEW_PACK_AREA);
-    dictionary.Add("to_location", Cytera.DMOAnalytics.Constants.PAGE_VIEW_PACK_MENU);
+    dictionary.Add("from_location", Constants.PAGE_VIEW_PACK_AREA);
+    dictionary.Add("to_location", Constants.PAGE_VIEW_PACK_MENU);
     
     DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", dictionary);
     AnalyticsTimer.Instance.StopTimePack();
@@ -81,7 +81,7 @@ public class PackAreaLayerController : SceneMonoSingleton<PackAreaLayerControlle
 
     var dictionary = new System.Collections.Generic.Dictionary<string, object>();
     dictionary.Add("player_id", playerName);
-    dictionary.Add("location", Cytera.DMOAnalytics.Constants.PAGE_VIEW_PACK_AREA);
+    dictionary.Add("location", Constants.PAGE_VIEW_PACK_AREA);
     
     DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("page_view", dictionary);
   }
@@ -145,7 +145,7 @@ public class PackAreaLayerController : SceneMonoSingleton<PackAreaLayerControlle
     var dictionary = new System.Collections.Generic.Dictionary<string, object>();
     dictionary.Add("player_id", playerName);
     dictionary.Add("button_pressed", "content");
-    dictionary.Add("from_location", Cytera.DMOAnalytics.Constants.PAGE_VIEW_PACK_AREA);
+    dictionary.Add("from_location", Constants.PAGE_VIEW_PACK_AREA);
     dictionary.Add("to_location", ChildManager.CurrentChild.CurrentContent.DMOAnalyticsId);
     
     DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", dictionary);

@@ -470,7 +470,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
             topAnimator.SetBool("show", false);
             bottomAnimator.SetBool("show", false);
         }
-        SoundManager.Instance.StopSound(SoundManager.Sounds.KF_Profiles);
+        SoundManager.Instance.StopSound(Sounds.Profile_Choose);
         ParentsAreaLayer.PackToBuy = null;
         UnityEngine.SceneManagement.SceneManager.LoadScene("ParentsArea");
     }
@@ -656,7 +656,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
     public void UpdateCameraView(string dummy)
     {
         SetupPhotoShoot();
-        SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_EditPhoto);
+        SoundManager.Instance.PlaySound(Sounds.Profile_Photo);
     }
 
     private void UpdateView()
@@ -675,11 +675,11 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 ShowProfileButtons();
                 if (PreviousState == State.ConfirmAvatar)
                 {
-                    SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_Profiles_add_avatar);
+                    SoundManager.Instance.PlaySound(Sounds.Profile_Complete);
                 }
                 else
                 {
-                    SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_Profiles);
+                    SoundManager.Instance.PlaySound(Sounds.Profile_Choose);
                 }
 
                 GetNextHomeMessage();
@@ -703,7 +703,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 FadeProfileButtons();
 
                 profileNameInputField.ActivateInputField();
-                SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_Profiles_add_name);
+                SoundManager.Instance.PlaySound(Sounds.Profile_Name);
 
                 break;
             }
@@ -713,7 +713,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 Sun.EnsureVisible();
                 pictureAnimator.SetBool("show", true);
 
-                SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_Profiles_avatar);
+                SoundManager.Instance.PlaySound(Sounds.Profile_Picture);
                 
                 if(!IsFrontFacingCameraPresent())
                 {
@@ -734,7 +734,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 if (hasPermission) {
                     Debug.Log ("Camera permission granted");
                     SetupPhotoShoot();
-                    SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_EditPhoto);
+                    SoundManager.Instance.PlaySound(Sounds.Profile_Photo);
                 } else {
                     Debug.Log("Requesting camera permission...");
                     jo.Call("RequestCameraPermission");
@@ -747,7 +747,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 Sun.EnsureVisible();
                 EnableConfirmAvatarSelectItems(true);
 
-                SoundManager.Instance.PlaySound(SoundManager.Sounds.KF_Profiles_avatar_confirm);
+                SoundManager.Instance.PlaySound(Sounds.Profile_Photo_Cofirm);
 
                 break;
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Cytera.DMOAnalytics;
+using Disney.DMOAnalytics;
 
 public class SoundManager : AppMonoSingleton<SoundManager>
 {
@@ -310,7 +310,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
         return sounds[soundId].clip.length;
     }
     
-    public void PlaySound(int soundId, bool isAudioComment) {
+    public void PlaySound(int soundId, bool isAudioComment = false) {
 
         // Not functional yet
         if (soundId == Sounds.Camera_Roll)

@@ -2,11 +2,9 @@ using UnityEngine;
 using System.IO;
 using System.Text;
 using System;
-using About;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Screens;
 using JsonFx.Json;
 
 public class UnityAmpsAssetsServer : AssetsServer {

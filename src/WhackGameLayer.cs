@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using System;
-using RamjetModules.RamjetCommon.JSON;
 using UnityEngine.EventSystems;
 using SmartLocalization;
-using RamjetModules.RamjetCommon.Delegates;
-using SpriteLib.SpriteAnimation;
 using SpriteLib;
 
 public class WhackGameLayer : ContentLayer, IPointerDownHandler
