@@ -363,7 +363,7 @@ public class ContentLayer : MonoBehaviour
 				PlayParticleAt(CommonUI.transform.Find("ChooseLevelPanel").GetChild(stickerCount), Model.LevelUnlockParticle);
 			}
 		} else {
-			StartGame ();
+			SelectLevel (0);
 		}
 	}
 	

@@ -17,7 +17,7 @@ public class DMOAssetManager {
 
 	string ServerToUse ()
 	{
-        return "https://amps.content-server.example/amps/api/";
+        return System.Environment.GetEnvironmentVariable("AMPS_SERVER_URL") ?? "https://amps.content-server.example/amps/api/";
 	}
 
 	public List<DMOAsset> Catalog { get; private set; }

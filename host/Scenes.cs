@@ -1,0 +1,108 @@
+// The scene table: what each Unity scene held, built when SceneManager.LoadScene names it.
+// Only the roots, their controller components and the children the code enumerates instead of
+// finding; the engine stand-in makes the rest on demand (Transform.Find, GetComponent, null fields).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Scenes {
+	static readonly Dictionary<string, Func<Transform>> table = new Dictionary<string, Func<Transform>> {
+		{ "Splash", () => Add<SplashLayer>(Root("Loading")) },
+		{ "Menu", Menu },
+		{ "ParentsArea", ParentsArea },
+		{ "SettingsAndHelp", () => Help(Add<SettingsAndHelp>(Root("SettingsAndHelp")).Find("Help")) },
+		{ "GameCatching", Game<CatchingGameLayer> },
+		{ "GameWhackAMole", Game<WhackGameLayer> },
+		{ "GameRubOut", Game<RubOutGameLayer> },
+		{ "GameSequence", Game<SequenceGameLayer> },
+		{ "GamePlacement", Game<PlacementGameLayer> },
+		{ "GameSticker", Game<StickerGameLayer> },
+	};
+
+	// Builds the named scene; false for a scene with nothing to build (GameVideo: no layer in the code).
+	// The scene's root is built inactive and then activated, so the Awakes run on the whole scene, parents first.
+	public static bool Build(string name) {
+		if (!table.TryGetValue(name, out var build)) return false;
+		build().root.gameObject.SetActive(true);
+		return true;
+	}
+
+	// The objects the code reaches as app-wide singletons (AppMonoSingleton: they survive scene loads).
+	public static void CreateAppObjects() {
+		new GameObject("PackManager").AddComponent<PackManager>();
+		new GameObject("SoundManager").AddComponent<SoundManager>();
+		new GameObject("AnalyticsTimer").AddComponent<AnalyticsTimer>();
+		new GameObject("DeepLinkManager").AddComponent<DeepLinkManager>();
+		var children = new GameObject("ChildManager").AddComponent<ChildManager>();
+		// the avatar pictures the scene assigned (slot 0 is the camera's)
+		for (int i = 0; i < 8; i++) {
+			var sprite = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+			sprite.name = "avatar" + i;
+			children.imageSpriteList.Add(sprite);
+		}
+	}
+
+	static Transform Root(string name) {
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go.transform;
+	}
+
+	static Transform Add<T>(Transform t) where T : Component {
+		return t.gameObject.AddComponent<T>().transform;
+	}
+
+	// The Menu scene: MenuController over its three screens; Profiles enumerates its four profile slots.
+	// Its exit prompt starts hidden, as the scene saved it.
+	static Transform Menu() {
+		var menu = Add<MenuController>(Root("Menu"));
+		for (int i = 0; i < 4; i++) {
+			Add<ProfileEntry>(menu.Find("Profiles/Center/Profile" + i));
+		}
+		Add<Profiles>(menu.Find("Profiles")).Find("exitPrompt").gameObject.SetActive(false);
+		Add<Carousel>(menu.Find("PackMenu"));
+		Add<PackAreaLayerController>(menu.Find("PackArea"));
+		return menu;
+	}
+
+	// The parents' area: its pages under ParentsArea (ParentsShopCarousel looks for it as the root's first child).
+	static Transform ParentsArea() {
+		var t = Add<ParentsAreaLayer>(Root("Canvas").Find("ParentsArea"));
+		Add<ParentsAreaPinLayer>(t.Find("Pin"));
+		var shop = t.Find("Shop/ShopCarousel").gameObject.AddComponent<ParentsShopCarousel>();
+		Set(t.Find("Shop/MyPacks").gameObject.AddComponent<ParentsMyPackCarousel>(), "ParentsShopCarousel", shop);
+		var details = t.Find("Details").gameObject.AddComponent<ParentsPackDetailsLayer>();
+		Set(details, "ParentsAreaLayer", t.GetComponent<ParentsAreaLayer>());
+		Set(details, "Prompt", t.Find("MessagePrompt").GetComponent<MessagePrompt>());
+		details.BuyView.gameObject.SetActive(false); // pop-ups, shown when needed
+		details.RateThisAppView.gameObject.SetActive(false);
+		Help(t.Find("Help"));
+		return t;
+	}
+
+	// The help page: the tabs HelpController enumerates, the first one its default toggle; its exit prompt hidden.
+	static Transform Help(Transform page) {
+		foreach (var tab in new[] { "FAQs", "About", "TOS", "PP", "CS", "DJ" }) {
+			Add<Toggle>(page.Find("Tabs/" + tab));
+		}
+		Set(page.gameObject.AddComponent<HelpController>(), "toggle", page.Find("Tabs/FAQs").GetComponent<Toggle>());
+		page.Find("exitPrompt").gameObject.SetActive(false);
+		return page;
+	}
+
+	// A game scene: the game layer (its CommonUI, Splash, Game and EndBoard are made as its children).
+	static Transform Game<T>() where T : ContentLayer {
+		return Add<T>(Root("Canvas").Find(typeof(T).Name));
+	}
+
+	// Wires a field the scene set to another object of the scene, dropping the blank placeholder made for it.
+	static void Set(Component c, string field, Component value) {
+		var f = c.GetType().GetField(field);
+		var old = f.GetValue(c) as Component;
+		f.SetValue(c, value);
+		if (old != null && old.transform.parent == c.transform) {
+			UnityEngine.Object.DestroyImmediate(old.gameObject);
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public enum ContentStateTypes {
+	Intro,
+	Playing,
+	GameOver
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+// "More Disney": the publisher's other apps in the store.
+public static class ReferralStoreManager {
+	const string StoreUrl = "https://play.google.com/store/apps/developer?id=Disney";
+
+	public static void Show() {
+		Application.OpenURL(StoreUrl);
+	}
+}

@@ -1,0 +1,7 @@
+using System.IO.Compression;
+
+public static class ZipUtil {
+	public static void Unzip(string zipFilePath, string location) {
+		ZipFile.ExtractToDirectory(zipFilePath, location, true);
+	}
+}

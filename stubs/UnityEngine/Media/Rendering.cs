@@ -1,0 +1,34 @@
+// Stand-in for Unity's rendering and animation components (UnityEngine): Material (textures by property name),
+// Renderer/MeshRenderer/SpriteRenderer, Animator (keeps its parameters) and Animation. Nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine {
+public class Material : Object {
+	readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+	public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+	public void SetTexture(string name, Texture value) => textures[name] = value;
+	public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
+}
+
+public class Renderer : Component {
+	Material _material;
+	public Material material { get => _material ??= new Material(); set => _material = value; }
+}
+public class MeshRenderer : Renderer { }
+public class SpriteRenderer : Renderer {
+	public Sprite sprite { get; set; }
+}
+
+public sealed class Animator : Behaviour {
+	sealed class Params : Dictionary<string, bool> { internal object owner; }
+	Params bools; // a copy made by Instantiate starts with its own parameters
+	Params Bools => bools != null && ReferenceEquals(bools.owner, this) ? bools : bools = new Params { owner = this };
+	public void SetBool(string name, bool value) => Bools[name] = value;
+	public bool GetBool(string name) => Bools.TryGetValue(name, out var v) && v;
+}
+
+public sealed class Animation : Behaviour {
+	// no clips in the stand-in: nothing starts, as in Unity without a default clip
+	public bool Play() => false;
+}
+}

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using SpriteLib;
+using UnityEngine;
+using Xunit;
+
+namespace GameTestsOfGames;
+
+using Assert = Xunit.Assert; // src/ has an Assert of its own
+
+// The games (issues 2, 8-13) on the sample pack, installed as the splash would leave it,
+// and the sprite sheets and animation renderer (issue 19).
+public class GameTests : IDisposable {
+	const string PackId = "Disney.Calbevo.Packs.DJFavourites";
+	readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	readonly Func<string, bool> oldBuilder = EngineHost.SceneBuilder;
+	readonly Pack pack;
+	readonly Child child = new Child { Name = "Ann" };
+
+	public GameTests() {
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataDir, "data"));
+		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dataDir, "cache"));
+		PlayerPrefs.Reload();
+		EngineHost.Reset();
+		CoreData.Packs.Clear();
+		AssetsServer.Default = new UnityAmpsAssetsServer();
+		string from = Path.Combine(AppContext.BaseDirectory, "content", "DJFavourites_en_1136x640", "DJFavourites");
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) {
+			string to = Path.Combine(AssetsServer.Default.GetPackPath(PackId), Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		EngineHost.SceneBuilder = Scenes.Build;
+		Scenes.CreateAppObjects();
+		pack = PackManager.Instance.ParsePackWithName(PackId);
+		CoreData.Packs.Add(pack);
+		ChildManager.Instance.AddChild(child);
+		ChildManager.CurrentChild = child;
+		child.CurrentPack = pack;
+	}
+
+	public void Dispose() {
+		EngineHost.Reset();
+		EngineHost.SceneBuilder = oldBuilder;
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", null);
+		PlayerPrefs.Reload();
+		Directory.Delete(dataDir, true);
+	}
+
+	static void Tick(int frames) {
+		for (int i = 0; i < frames; i++) {
+			EngineHost.Tick();
+		}
+	}
+
+	static bool TickUntil(Func<bool> done, int frames = 3000) {
+		for (int i = 0; i < frames && !done(); i++) {
+			EngineHost.Tick();
+		}
+		return done();
+	}
+
+	static T Field<T>(object o, string name) {
+		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+	}
+
+	// The screen point of a point in the layer's coordinates (origin bottom-left), as the game layers convert back.
+	static Vector2 OnScreen(Component layer, Vector2 p) {
+		if (layer == null) {
+			return p;
+		}
+		var rect = layer.GetComponent<RectTransform>();
+		Vector2 local;
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Vector2.zero, Camera.main, out local);
+		return p - local - new Vector2(rect.pivot.x * rect.sizeDelta.x, rect.pivot.y * rect.sizeDelta.y);
+	}
+
+	static void Tap(Component layer, Vector2 p) {
+		EngineHost.PointerDown(OnScreen(layer, p));
+		EngineHost.PointerUp(OnScreen(layer, p));
+	}
+
+	static void Drag(Component layer, params Vector2[] path) {
+		EngineHost.PointerDown(OnScreen(layer, path[0]));
+		foreach (var p in path.Skip(1)) {
+			EngineHost.PointerDrag(OnScreen(layer, p));
+		}
+		EngineHost.PointerUp(OnScreen(layer, path[path.Length - 1]));
+	}
+
+	Content ContentOf(string type) {
+		var content = pack.Content.First(c => c.Type == type);
+		content.Pack = pack;
+		return content;
+	}
+
+	// Opens the game scene of the content and starts its first level (the level panel's first button).
+	T Play<T>(string type, string scene) where T : ContentLayer {
+		child.CurrentContent = ContentOf(type);
+		UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+		Tick(2);
+		var layer = UnityEngine.Object.FindObjectOfType<T>();
+		Tick(45); // the splash, then the level panel
+		if (layer.Model.Levels.Count > 1) {
+			layer.CommonUI.OnPanelButtonClick(0);
+		}
+		Assert.True(TickUntil(() => layer.ContentState == ContentStateTypes.Playing, 300));
+		return layer;
+	}
+
+	[Fact]
+	public void CatchingContentParsesIntoAGameWithLevelsAndFallingItems() {
+		var game = (CatchingGame)PackManager.Instance.GetParsedContent(ContentOf("catchinggame"));
+		Assert.Equal(3, game.Levels.Count);
+		Assert.Equal(new[] { "star", "clock" }, game.fallingItems.Select(f => f.Name));
+		Assert.Equal(new[] { "idle", "collect", "miss" }, game.fallingItems[0].Animations.Keys);
+		Assert.Equal(10u, game.fallingItems[0].Score);
+		Assert.Equal(new[] { "star", "clock" }, ((CatchingLevelModel)game.Levels[0]).fallingItems.Select(d => d.Get("name")));
+		Assert.EndsWith(Path.Combine("Catching", "../sound.wav"), game.vo_avoid);
+	}
+
+	[Fact]
+	public void PlistAndTpsheetSheetsGiveTheSameFrames() {
+		string dir = Path.Combine(dataDir, "sheets");
+		Directory.CreateDirectory(dir);
+		File.Copy(Path.Combine(AssetsServer.Default.GetPackPath(PackId), "stickers.png"), Path.Combine(dir, "sheet.png"));
+		File.WriteAllText(Path.Combine(dir, "sheet.plist"), "<plist version=\"1.0\"><dict><key>frames</key><dict>"
+			+ "<key>a.png</key><dict><key>frame</key><string>{{2,4},{20,10}}</string><key>offset</key><string>{0,0}</string><key>rotated</key><false/><key>sourceColorRect</key><string>{{0,0},{20,10}}</string><key>sourceSize</key><string>{20,10}</string></dict>"
+			+ "<key>b.png</key><dict><key>frame</key><string>{{30,20},{12,30}}</string><key>offset</key><string>{0,0}</string><key>rotated</key><false/><key>sourceColorRect</key><string>{{0,0},{12,30}}</string><key>sourceSize</key><string>{12,30}</string></dict>"
+			+ "</dict><key>metadata</key><dict><key>textureFileName</key><string>sheet.png</string></dict></dict></plist>");
+		// tpsheet rows count y from the bottom of the 64x64 texture
+		File.WriteAllText(Path.Combine(dir, "other.tpsheet"), "# TexturePacker\n:format=40300\n:texture=sheet.png\n:size=64x64\n\na.png;2;50;20;10;0.5;0.5\nb.png;30;14;12;30;0.5;0.5\n");
+		var cache = SpriteCache.Instance;
+		cache.Load(Path.Combine(dir, "sheet.plist"));
+		cache.Load(Path.Combine(dir, "other.tpsheet"));
+		var plist = new[] { "a.png", "b.png" }.Select(n => cache.Sheets["sheet.plist"].GetSpriteByName(n).Sprite.textureRect).ToArray();
+		var tpsheet = new[] { "a.png", "b.png" }.Select(n => cache.Sheets["other.tpsheet"].GetSpriteByName(n).Sprite.textureRect).ToArray();
+		Assert.Equal(new Rect(2, 50, 20, 10), plist[0]);
+		Assert.Equal(plist, tpsheet);
+	}
+
+	[Fact]
+	public void RendererCallsItsDoneActionAtTheEndAndHoldsWhilePaused() {
+		var frames = Enumerable.Range(0, 3).Select(i => new SpriteFrame(Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero), false)).ToArray();
+		var renderer = new GameObject("Anim").AddComponent<UguiAnimationRenderer>();
+		renderer.AddAnimation("run", AnimationDefinition.CreateAnimation(frames, 0.1f));
+		Assert.Equal(0.3f, renderer.GetAnimationLength("run"), 3);
+		bool done = false;
+		renderer.PlayAnimation("run", () => done = true);
+		renderer.IsPaused = true;
+		Tick(30);
+		Assert.Equal(0, renderer.CurrentFrameIndex);
+		renderer.IsPaused = false;
+		Tick(4);
+		Assert.Equal(1, renderer.CurrentFrameIndex);
+		Assert.Same(frames[1].Sprite, renderer.GetComponent<UnityEngine.UI.Image>().sprite);
+		Assert.True(TickUntil(() => done, 10));
+	}
+
+	[Fact]
+	public void CatchingLevelEndsAtTimeUpWithACatch() {
+		var layer = Play<CatchingGameLayer>("catchinggame", "GameCatching");
+		var falling = Field<List<GameObject>>(layer, "FallingItemsList");
+		EngineHost.PointerDown(OnScreen(layer, new Vector2(568, 60)));
+		for (int i = 0; i < 600 && Field<int>(layer, "HitCount") == 0; i++) {
+			if (falling.Count > 0) {
+				EngineHost.PointerDrag(OnScreen(layer, new Vector2(falling[0].GetComponent<RectTransform>().anchoredPosition.x, 60)));
+			}
+			EngineHost.Tick();
+		}
+		EngineHost.PointerUp(Vector2.zero);
+		Assert.True(Field<int>(layer, "HitCount") > 0);
+		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 40));
+		Assert.True(layer.EndBoard.activeSelf);
+	}
+
+	[Fact]
+	public void WhackLevelScoresAGoodHitSendsMolesOffOnABadOneAndEndsAtTimeUp() {
+		var layer = Play<WhackGameLayer>("whackamole", "GameWhackAMole");
+		var level = (WhackLevelModel)layer.Model.Levels[0];
+		Tap(layer, new Vector2(5, 5)); // empty ground
+		Assert.Equal(0, layer.HitCount);
+		bool good = false, bad = false;
+		for (int i = 0; i < 30 * 60 && !(good && bad) && !layer.IsGameOver; i++) {
+			EngineHost.Tick();
+			var mole = layer.Moles.FirstOrDefault(m => level.Positions[m.Tag].Collectable && ((bool)m.UserObject["good"] ? !good : !bad));
+			if (mole != null) {
+				int score = layer.HitCount;
+				Tap(layer, level.Positions[mole.Tag].HitArea.center);
+				if ((bool)mole.UserObject["good"]) {
+					Assert.Equal(score + 10, layer.HitCount);
+					good = true;
+				} else { // no score, the other moles go down
+					Assert.Equal(score, layer.HitCount);
+					Assert.DoesNotContain(layer.Moles, m => level.Positions[m.Tag].Collectable);
+					bad = true;
+				}
+			}
+		}
+		Assert.True(good && bad);
+		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 30));
+		Assert.Equal(10, layer.HitCount);
+	}
+
+	[Fact]
+	public void RubbingEveryCoverRevealsTheItemsAndEndsTheGame() {
+		var layer = Play<RubOutGameLayer>("ruboutgame", "GameRubOut");
+		Tick(10);
+		foreach (var item in ((RubOutLevelModel)layer.Model.Levels[0]).Items) {
+			Rect r = item.HitArea;
+			for (float y = r.yMin; y < r.yMax; y += 6) {
+				Drag(null, new Vector2(r.xMin, y), new Vector2(r.center.x, y), new Vector2(r.xMax, y));
+			}
+		}
+		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
+	}
+
+	[Fact]
+	public void SequenceTappedInOrderEndsTheGameAndAWrongTapLetsTheChildRetry() {
+		var layer = Play<SequenceGameLayer>("sequencegame", "GameSequence");
+		var level = (SequenceLevelModel)layer.Model.Levels[0];
+		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30 * 20));
+		var target = Field<List<int>>(layer, "TargetSequence");
+		Assert.Equal(level.SequenceLength, target.Count);
+
+		Tap(layer, level.SequenceItems[(target[0] + 1) % level.SequenceItems.Count].HitArea.center);
+		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30));
+		Assert.Equal(0, Field<int>(layer, "SequenceNum"));
+
+		foreach (int index in target) {
+			Tap(layer, level.SequenceItems[index].HitArea.center);
+			TickUntil(() => Field<bool>(layer, "IsPlaying") || layer.IsGameOver, 30);
+		}
+		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
+	}
+
+	[Fact]
+	public void PlacingEveryItemOnItsTargetEndsTheGameAndAWrongTargetSendsItBack() {
+		var layer = Play<PlacementGameLayer>("placementgame", "GamePlacement");
+		var level = (PlacementLevelModel)layer.Model.Levels[0];
+		var sources = UnityEngine.Object.FindObjectsOfType<PlacementGameSource>();
+		Vector2 At(PlacementGameSource s) => s.GetComponent<RectTransform>().anchoredPosition;
+
+		var first = sources.First(s => s.Item.Target == 0);
+		Drag(layer, At(first), At(first) + new Vector2(0, 20), level.targets[1]);
+		Tick(2);
+		Assert.True(first.gameObject.activeSelf);
+		Assert.False(layer.IsDragging);
+
+		foreach (var source in sources) {
+			Drag(layer, At(source), At(source) + new Vector2(0, 20), level.targets[source.Item.Target]);
+			Tick(2);
+			Assert.False(source.gameObject.activeSelf);
+		}
+		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
+	}
+
+	[Fact]
+	public void StickerPlacedInTheBookIsThereWhenTheBookOpensAgain() {
+		child.AddStickersObject(ContentOf("catchinggame").Stickers.First());
+		child.SaveOwnedStickers();
+		var layer = Play<StickerGameLayer>("sticker", "GameSticker");
+		var sticker = layer.Game.transform.Find("Board/sticker_catching1.png");
+		var tray = sticker.GetComponent<RectTransform>().anchoredPosition;
+		Drag(layer, tray, tray + new Vector2(100, 150), new Vector2(500, 400));
+		Assert.Equal(new Vector2(500, 400), sticker.GetComponent<RectTransform>().anchoredPosition);
+		layer.CommonUI.OnPanelButtonClick(-22); // Tick
+
+		layer = Play<StickerGameLayer>("sticker", "GameSticker");
+		Tick(2);
+		Assert.Equal(new Vector2(500, 400), layer.Game.transform.Find("Board/sticker_catching1.png").GetComponent<RectTransform>().anchoredPosition);
+	}
+}

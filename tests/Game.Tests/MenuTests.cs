@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace MenuTestsOfMenus;
+
+using Assert = Xunit.Assert; // src/ has an Assert of its own
+
+// The Menu scene's jobs through the host: profiles (issue 5), pack menu -> pack area -> game (issue 6),
+// and the splash without a server (issue 4).
+public class MenuTests : IDisposable {
+	readonly string dataDir = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
+
+	public MenuTests() {
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataDir, "data"));
+		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dataDir, "cache"));
+		Directory.CreateDirectory(Path.Combine(dataDir, "cache"));
+	}
+
+	public void Dispose() {
+		App.Quit();
+		EngineHost.Reset();
+		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL" }) {
+			Environment.SetEnvironmentVariable(name, null);
+		}
+		PlayerPrefs.Reload();
+		Directory.Delete(dataDir, true);
+	}
+
+	static void Run(params string[] lines) {
+		foreach (var line in lines) {
+			App.RunLine(line);
+		}
+	}
+
+	static void StartToProfiles() {
+		App.Start();
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+		Run("tick 30"); // the profile slots inflate
+	}
+
+	static void CreateProfile(int slot, string name, int avatar) {
+		Run("call Menu/Profiles Profiles.NewProfileName " + slot);
+		Profiles.Instance.profileNameInputField.text = name;
+		Run("call Menu/Profiles Profiles.NewProfileAvatar",
+			"call Menu/Profiles Profiles.AvatarPictureSelected " + avatar,
+			"call Menu/Profiles Profiles.CreateNewProfile",
+			"tick 30");
+	}
+
+	static string SlotName(int slot) {
+		return App.Find("Menu/Profiles/Center/Profile" + slot + "/Name").GetComponent<Text>().text;
+	}
+
+	[Fact]
+	public void TwoProfilesAreKeptAcrossARestartAndOneIsDeleted() {
+		StartToProfiles();
+		CreateProfile(0, "Ann", 1);
+		CreateProfile(1, "Ben", 2);
+
+		StartToProfiles(); // a new run: the children come back from PlayerPrefs
+		var manager = ChildManager.Instance;
+		Assert.Equal(new[] { ("Ann", 1), ("Ben", 2) }, new[] { 0, 1 }.Select(i => (manager.GetChild(i).Name, manager.GetChild(i).ImageIdx)));
+		Assert.Null(manager.GetChild(2));
+		Assert.Equal("Ben", SlotName(1));
+
+		int annId = manager.GetChild(0).IdNum;
+		Run("call Menu/Profiles Profiles.DeleteProfile 0", "call Menu/Profiles Profiles.DeleteProfileAccept", "tick 30");
+		Assert.Equal("Ben", manager.GetChild(0).Name);
+		Assert.Null(manager.GetChild(1));
+		Assert.False(PlayerPrefs.HasKey(annId + ".Child"));
+		Assert.Equal("Ben", SlotName(0));
+	}
+
+	[Fact]
+	public void ChoosingThePackOpensItsAreaWhoseCentredItemLoadsItsGame() {
+		StartToProfiles();
+		CreateProfile(0, "Ann", 1);
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "tick 30"); // choose Ann: the pack menu
+		Assert.NotNull(App.Find("Menu/PackMenu/Content/Disney.Calbevo.Packs.DJFavourites"));
+
+		Run("tap 568 320"); // the centred pack
+		Assert.Equal("Disney.Calbevo.Packs.DJFavourites", ChildManager.CurrentChild.CurrentPack.packId);
+		Assert.Null(App.Find("Menu/PackMenu"));
+		Assert.NotNull(App.Find("Menu/PackArea"));
+
+		EngineHost.SceneBuilder = name => name.StartsWith("Game") || Scenes.Build(name); // the game scene itself is not under test
+		Run("tick 45", "tap 568 320"); // after the pack area's intro scroll: the centred (first) item
+		Assert.Equal("catchinggame", ChildManager.CurrentChild.CurrentContent.Type);
+		Assert.Equal("GameCatching", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void WithoutServerAndNothingInstalledTheSplashAsksToRetryOrQuit() {
+		EngineHost.Reset();
+		PlayerPrefs.Reload();
+		Environment.SetEnvironmentVariable("AMPS_SERVER_URL", "http://127.0.0.1:1/amps/api/");
+		AssetsServer.Default = new UnityAmpsAssetsServer();
+		EngineHost.SceneBuilder = Scenes.Build;
+		Scenes.CreateAppObjects();
+		SceneManager.LoadScene("Splash");
+
+		Assert.True(App.TickUntil(() => App.Find("Loading/MessagePrompt") != null, 900));
+		string noInternet = SmartLocalization.LanguageManager.Instance.GetTextValue("T_NoInternet");
+		Assert.Equal(noInternet, App.Find("Loading/MessagePrompt/Message").GetComponent<Text>().text);
+		Assert.Equal("Splash", SceneManager.GetActiveScene().name);
+	}
+}
