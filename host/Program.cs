@@ -9,10 +9,11 @@
 //                             object PATH (names from the root, `/` between), arguments converted to the
 //                             parameters (int, float, bool, string, enum; "quotes" keep spaces); an IEnumerator
 //                             is started as a coroutine on the component. TYPE.EVENT [ARG] invokes the listeners
-//                             of an event or delegate member (Button.onClick, Toggle.onValueChanged true, Clicker.OnClick)
+//                             of an event or delegate member (Button.onClick, Toggle.onValueChanged true, Clicker.OnClick);
+//                             TYPE.PROPERTY VALUE sets a property as the user does (InputField.text "Ann": typing)
 //   link URL                  the platform hands DeepLinkManager a deep link (also `--link URL` at start)
 //   pause / resume            OnApplicationPause(true / false) to every behaviour
-//   show                      prints the active objects with their texts and images: the screen
+//   show                      prints the active objects with their texts, images and toggles: the screen
 //   quit                      OnApplicationQuit, stops the server, exits 0 (so do the end of the input and
 //                             the app's own quit, AppUtils.Quit)
 // Every command but tick, show and quit is followed by Settle frames (the first one sees the input).
@@ -48,8 +49,10 @@ public static class App {
 		PlayerPrefs.Reload();
 		ResetAppState();
 		int.TryParse(Environment.GetEnvironmentVariable("CONTENT_SERVER_PORT"), out int port);
-		Server = new ContentServer(port);
-		Server.Start();
+		Server = new ContentServer(Math.Max(port, 0));
+		if (port >= 0) {
+			Server.Start(); // CONTENT_SERVER_PORT=-1: the server is down (no internet)
+		}
 		Environment.SetEnvironmentVariable("AMPS_SERVER_URL", Server.BaseUrl);
 		Screen.width = 1136;
 		Screen.height = 640;
@@ -201,6 +204,10 @@ public static class App {
 		var flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 		var property = c.GetType().GetProperty(name, flags);
 		var field = c.GetType().GetField(name, flags);
+		if (property != null && property.CanWrite && args.Length == 1) {
+			property.SetValue(c, Value(property.PropertyType, args[0]));
+			return;
+		}
 		if (property != null || field != null) {
 			// an event or a delegate (a button's onClick, a toggle's onValueChanged, Clicker.OnClick): invoke it
 			target = property != null ? property.GetValue(c) : field.GetValue(c);
@@ -209,16 +216,14 @@ public static class App {
 		var m = target.GetType().GetMethods(flags)
 			.FirstOrDefault(x => x.Name == name && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(q => q.IsOptional))
 			?? throw new ArgumentException("no method " + name + " with " + args.Length + " arguments on " + type);
-		var values = m.GetParameters().Select((q, i) => i >= args.Length ? q.DefaultValue
-			: q.ParameterType.IsEnum ? Enum.Parse(q.ParameterType, args[i], true)
-			: Convert.ChangeType(args[i], q.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+		var values = m.GetParameters().Select((q, i) => i >= args.Length ? q.DefaultValue : Value(q.ParameterType, args[i])).ToArray();
 		var r = m.Invoke(m.IsStatic ? null : target, values);
 		if (r is IEnumerator e) {
 			((MonoBehaviour)c).StartCoroutine(e);
 		}
 	}
 
-	// The screen: the active objects (the sound players left out) with their texts, images and scripts.
+	// The screen: the active objects (the sound players left out) with their texts, images, toggles and scripts.
 	public static string Show() {
 		var sb = new StringBuilder();
 		foreach (var root in EngineHost.RootObjects) {
@@ -235,6 +240,8 @@ public static class App {
 		foreach (var c in t.GetComponents<Component>()) {
 			if (c is Text text) {
 				sb.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+			} else if (c is Toggle toggle) {
+				sb.Append(toggle.isOn ? " (on)" : " (off)");
 			} else if (c is Image image) {
 				var sprite = image.sprite;
 				sb.Append(" <" + (sprite == null ? "" : sprite.name != "" ? sprite.name : sprite.texture == null ? "" : sprite.texture.name) + ">");
@@ -246,6 +253,10 @@ public static class App {
 		foreach (Transform child in t) {
 			Show(child, depth + 1, sb);
 		}
+	}
+
+	static object Value(Type t, string s) {
+		return t.IsEnum ? Enum.Parse(t, s, true) : Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 	}
 
 	static float F(string s) {

@@ -16,7 +16,7 @@ public static class Scenes {
 		{ "GameWhackAMole", Game<WhackGameLayer> },
 		{ "GameRubOut", Game<RubOutGameLayer> },
 		{ "GameSequence", Game<SequenceGameLayer> },
-		{ "GamePlacement", Game<PlacementGameLayer> },
+		{ "GamePlacement", Placement },
 		{ "GameSticker", Game<StickerGameLayer> },
 	};
 
@@ -54,15 +54,24 @@ public static class Scenes {
 	}
 
 	// The Menu scene: MenuController over its three screens; Profiles enumerates its four profile slots.
-	// Its exit prompt starts hidden, as the scene saved it.
+	// Its exit prompt and name Accept button start hidden, as the scene saved them; the name field calls Profiles as typed.
 	static Transform Menu() {
 		var menu = Add<MenuController>(Root("Menu"));
 		for (int i = 0; i < 4; i++) {
 			Add<ProfileEntry>(menu.Find("Profiles/Center/Profile" + i));
 		}
-		Add<Profiles>(menu.Find("Profiles")).Find("exitPrompt").gameObject.SetActive(false);
+		var profiles = menu.Find("Profiles").gameObject.AddComponent<Profiles>();
+		profiles.exitPrompt.SetActive(false);
+		profiles.transform.Find("Name/Accept").gameObject.SetActive(false); // shown once a name is typed
+		profiles.profileNameInputField.onValueChanged.AddListener(profiles.InputFieldValueChanged);
 		Add<Carousel>(menu.Find("PackMenu"));
 		Add<PackAreaLayerController>(menu.Find("PackArea"));
+		// the pack area's scroll view fills the screen from its left edge, where its items' row starts
+		var scroll = (RectTransform)menu.Find("PackArea/Carousel/ScrollView");
+		scroll.sizeDelta = new Vector2(1136, 640);
+		scroll.pivot = new Vector2(0, 0.5f);
+		scroll.position = new Vector2(0, 320);
+		scroll.GetComponent<ScrollRect>().content = (RectTransform)scroll.Find("Container");
 		return menu;
 	}
 
@@ -91,9 +100,28 @@ public static class Scenes {
 		return page;
 	}
 
-	// A game scene: the game layer (its CommonUI, Splash, Game and EndBoard are made as its children).
+	// A game scene: the game layer (its CommonUI, Splash, Game and EndBoard are made as its children), filling the
+	// 1136x640 screen so a screen point is the same point of the layer; the well-done badge and progress bar start hidden.
 	static Transform Game<T>() where T : ContentLayer {
-		return Add<T>(Root("Canvas").Find(typeof(T).Name));
+		var layer = (RectTransform)Add<T>(Root("Canvas").Find(typeof(T).Name));
+		layer.sizeDelta = new Vector2(1136, 640);
+		layer.pivot = Vector2.zero; // its children stand at their layer points (as anchored to its bottom-left corner)
+		layer.Find("CommonUI/WellDone").gameObject.SetActive(false);
+		layer.Find("CommonUI/ProgressBar").gameObject.SetActive(false);
+		var score = layer.GetComponent<T>().CommonUI.Score; // the score label the scene gave it
+		score.scoreLabels.Add(score.transform.Find("Label").gameObject.AddComponent<Text>());
+		return layer;
+	}
+
+	// The placement game: its carousel item and target templates are kept inactive, their scripts pointing at the layer.
+	static Transform Placement() {
+		var layer = Game<PlacementGameLayer>().GetComponent<PlacementGameLayer>();
+		foreach (var template in new[] { layer.CarouselItemPrefab, layer.TargetPrefab }) {
+			template.SetActive(false);
+		}
+		Set(layer.CarouselItemPrefab.AddComponent<PlacementGameSource>(), "Game", layer);
+		Set(layer.TargetPrefab.AddComponent<PlacementGameTarget>(), "Game", layer);
+		return layer.transform;
 	}
 
 	// Wires a field the scene set to another object of the scene, dropping the blank placeholder made for it.

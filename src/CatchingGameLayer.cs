@@ -228,7 +228,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     CatchingGameFallingAnimation GetItemNamed(string name)
     {
         CatchingLevelModel m = CurrentLevel;
-        for (int i = 0; i < m.fallingItems.Count; i++)
+        for (int i = 0; i < CatchingGameModel.fallingItems.Count; i++)
         {
             CatchingGameFallingAnimation r = CatchingGameModel.fallingItems[i];
             if (name == r.Name) {

@@ -54,7 +54,7 @@ public class PackAreaLayerController : SceneMonoSingleton<PackAreaLayerControlle
     DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", dictionary);
     AnalyticsTimer.Instance.StopTimePack();
     SoundManager.Instance.StopStreamBackgroundMusic();
-    SoundManager.Instance.PlayBackgroundMusic();
+    if (SoundManager.Instance.IsBackgroundMusic()) SoundManager.Instance.PlayBackgroundMusic();
   }
 
   public void LoadPack(Pack pack) {

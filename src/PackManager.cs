@@ -35,6 +35,7 @@ public class PackManager : AppMonoSingleton<PackManager> {
 
 	Action _PackManagerDelegateRestorePurchasesCompleted;
 	Action _PackManagerDelegateRestorePurchaseError;
+	Action<string> _PackManagerDelegateBuyBundleErrorWithMessage;
 
 	public static Action<List<string>> OnBeginDownloadingBundle;
 	public static Action<string> OnFailDownloadingBundle;
@@ -344,6 +345,7 @@ public class PackManager : AppMonoSingleton<PackManager> {
 	#region iOS payments
 
 	public void BuyBundle(SKProduct product, Action<string> errorWithMessage) {
+		_PackManagerDelegateBuyBundleErrorWithMessage = errorWithMessage;
 
 		if (product == null) {
 			errorWithMessage (LanguageManager.Instance.GetTextValue ("T_shopViewFailedToMakePurchaseMessage"));
@@ -448,7 +450,7 @@ public class PackManager : AppMonoSingleton<PackManager> {
 
 	void FailedTransaction(SKPaymentTransaction transaction) {
 
-		_PackManagerDelegateRestorePurchaseError();
+		_PackManagerDelegateBuyBundleErrorWithMessage(LanguageManager.Instance.GetTextValue("T_shopViewFailedToMakePurchaseMessage"));
 		SKPaymentQueue.DefaultQueue.FinishTransaction(transaction);
 
 	}

@@ -152,7 +152,7 @@ public class ParentsPackDetailsLayer : MonoBehaviour
 	{
 		if (!PackManager.Instance.OwnedPackInBundle(ShopItem.bundleId))
 		{	
-			PackManager.Instance.BuyBundle(ShopItem.product, null);
+			PackManager.Instance.BuyBundle(ShopItem.product, PackManagerDelegateBuyBundleErrorWithMessage);
 		}
 		else
 		{

@@ -68,6 +68,7 @@ public class PlacementGameLayer : ContentLayer {
 		for (int i = 0; i < CurrentLevel.targets.Count; i++) {
 			var target = Instantiate(TargetPrefab).GetComponent<PlacementGameTarget>();
 			target.transform.SetParent(Game.transform.Find("Targets"), false);
+			target.gameObject.Show(); // the scene keeps its templates inactive
 			target.GetComponent<RectTransform>().anchoredPosition = CurrentLevel.targets[i];
 			target.Game = this;
 			target.Target = i;
@@ -78,6 +79,7 @@ public class PlacementGameLayer : ContentLayer {
 		for (int i = 0; i < items.Count; i++) {
 			var source = Instantiate(CarouselItemPrefab).GetComponent<PlacementGameSource>();
 			source.transform.SetParent(Game.transform.Find("Carousel"), false);
+			source.gameObject.Show();
 			source.Game = this;
 			source.Item = items[i];
 			source.Item.Position = i;

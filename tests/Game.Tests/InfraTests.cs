@@ -138,14 +138,14 @@ public class InfraTests : IDisposable {
 			var sold = new Bundle { bundleId = "B.Sold" };
 			var unknown = new Bundle { bundleId = "B.Unknown" };
 			CoreData.Bundles = new List<Bundle> { sold, unknown };
-			server.Bindings["B.Sold"] = "djplay.djfavourites"; // in stubs/Store/products.json at 2.99
+			server.Bindings["B.Sold"] = "Cytera.Disneyjnr.Bundles.DJFavourites"; // in stubs/Store/products.json at 2.99
 			server.Bindings["B.Unknown"] = "djplay.nothing";
 			string result = null;
 
 			ShopManager.Instance.RetrieveProducts(() => result = "done", message => result = "failed");
 
 			Assert.Equal("done", result);
-			Assert.Equal("djplay.djfavourites", sold.product.productIdentifier);
+			Assert.Equal("Cytera.Disneyjnr.Bundles.DJFavourites", sold.product.productIdentifier);
 			Assert.Equal(2.99f, sold.priceNotFormatted, 3);
 			Assert.False(string.IsNullOrEmpty(sold.price));
 			Assert.Null(unknown.price); // ParentsShopCarousel leaves out bundles without a price

@@ -24,7 +24,7 @@ public class MenuTests : IDisposable {
 	public void Dispose() {
 		App.Quit();
 		EngineHost.Reset();
-		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL" }) {
+		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL", "CONTENT_SERVER_PORT" }) {
 			Environment.SetEnvironmentVariable(name, null);
 		}
 		PlayerPrefs.Reload();
@@ -44,8 +44,10 @@ public class MenuTests : IDisposable {
 	}
 
 	static void CreateProfile(int slot, string name, int avatar) {
-		Run("call Menu/Profiles Profiles.NewProfileName " + slot);
-		Profiles.Instance.profileNameInputField.text = name;
+		Run("call Menu/Profiles Profiles.NewProfileName " + slot, "call Menu/Profiles/profileNameInputField InputField.text \"\"");
+		Assert.Null(App.Find("Menu/Profiles/Name/Accept")); // no name, no Accept
+		Run("call Menu/Profiles/profileNameInputField InputField.text \"" + name + "\"");
+		Assert.NotNull(App.Find("Menu/Profiles/Name/Accept"));
 		Run("call Menu/Profiles Profiles.NewProfileAvatar",
 			"call Menu/Profiles Profiles.AvatarPictureSelected " + avatar,
 			"call Menu/Profiles Profiles.CreateNewProfile",
@@ -88,23 +90,32 @@ public class MenuTests : IDisposable {
 		Assert.Null(App.Find("Menu/PackMenu"));
 		Assert.NotNull(App.Find("Menu/PackArea"));
 
+		Run("tick 45"); // the pack area's intro scroll: one item per content, titled in the pack's font colour
+		var pack = ChildManager.CurrentChild.CurrentPack;
+		var titles = UnityEngine.Object.FindObjectsOfType<Clicker>().SelectMany(c => c.transform.Cast<Transform>()).Where(t => t.name == "Title").Select(t => t.GetComponent<Text>()).ToList();
+		Assert.Equal(pack.Content.Select(c => c.Title), titles.Select(t => t.text));
+		Assert.NotEqual(Color.white, pack.fontColor);
+		Assert.All(titles, t => Assert.Equal(pack.fontColor, t.color));
+
+		Run("key escape"); // back to the pack menu, once
+		Assert.NotNull(App.Find("Menu/PackMenu"));
+		Assert.Null(App.Find("Menu/PackArea"));
+		Run("tick 20", "tap 568 320", "tick 45");
+
 		EngineHost.SceneBuilder = name => name.StartsWith("Game") || Scenes.Build(name); // the game scene itself is not under test
-		Run("tick 45", "tap 568 320"); // after the pack area's intro scroll: the centred (first) item
-		Assert.Equal("catchinggame", ChildManager.CurrentChild.CurrentContent.Type);
-		Assert.Equal("GameCatching", SceneManager.GetActiveScene().name);
+		Run("tap 946 320", "tick 30"); // the item right of the centre scrolls to the centre (only the item tapped gets the tap)
+		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		Run("tap 568 320");
+		Assert.Equal("whackamole", ChildManager.CurrentChild.CurrentContent.Type);
+		Assert.Equal("GameWhackAMole", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]
 	public void WithoutServerAndNothingInstalledTheSplashAsksToRetryOrQuit() {
-		EngineHost.Reset();
-		PlayerPrefs.Reload();
-		Environment.SetEnvironmentVariable("AMPS_SERVER_URL", "http://127.0.0.1:1/amps/api/");
-		AssetsServer.Default = new UnityAmpsAssetsServer();
-		EngineHost.SceneBuilder = Scenes.Build;
-		Scenes.CreateAppObjects();
-		SceneManager.LoadScene("Splash");
+		Environment.SetEnvironmentVariable("CONTENT_SERVER_PORT", "-1"); // the server is down
+		App.Start();
 
-		Assert.True(App.TickUntil(() => App.Find("Loading/MessagePrompt") != null, 900));
+		Assert.True(App.TickUntil(() => App.Find("Loading/MessagePrompt") != null, 300));
 		string noInternet = SmartLocalization.LanguageManager.Instance.GetTextValue("T_NoInternet");
 		Assert.Equal(noInternet, App.Find("Loading/MessagePrompt/Message").GetComponent<Text>().text);
 		Assert.Equal("Splash", SceneManager.GetActiveScene().name);

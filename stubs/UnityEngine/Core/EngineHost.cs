@@ -39,7 +39,8 @@ public static class EngineHost {
 		behaviours.RemoveAll(m => m.destroyed); all.RemoveAll(g => g.destroyed);
 		Input.down.Clear();
 	}
-	static void Each(string n) { foreach (var m in behaviours.ToArray()) if (m.started && !m.destroyed && m.isActiveAndEnabled) m.Send(n); }
+	// the behaviours started and enabled when the phase began (one enabled during it waits for the next frame)
+	static void Each(string n) { foreach (var m in behaviours.Where(m => m.started && !m.destroyed && m.isActiveAndEnabled).ToArray()) if (!m.destroyed && m.isActiveAndEnabled) m.Send(n); }
 
 	internal static void LoadNow(string name) {
 		foreach (var g in RootObjects) if (!g.ddol) DestroyNow(g);
@@ -60,35 +61,42 @@ public static class EngineHost {
 	public static void SendApplicationQuit() => SendAll("OnApplicationQuit");
 	static void SendAll(string n, params object[] args) { foreach (var m in behaviours.ToArray()) if (m.awoken && !m.destroyed) m.Send(n, args); }
 
-	// input: a key is down for the next frame; pointer events go to every enabled behaviour of an active object
-	// that handles them (no raycasting: the game code checks its own hit areas)
+	// input: a key is down for the next frame; pointer events go to the enabled behaviours of active objects that handle
+	// them. A UI handler (its object has a Graphic and a sized rect) gets one only when the point is in its screen rect, and
+	// of those only the topmost (last in tree order), as Unity's raycast picks one; other handlers (full-screen layers) get
+	// every one. Down, up, click and the drag go where the press was, a drop where the pointer is.
 	public static void KeyDown(KeyCode key) => Input.down.Add(key);
 	static PointerEventData pointer;
 	static bool dragging;
 	public static void PointerDown(Vector2 screenPos) {
 		pointer = new PointerEventData { position = screenPos, pressPosition = screenPos, pointerId = 0 }; dragging = false;
 		Input.pressed = true; Input.mousePosition = screenPos;
-		Send<IPointerDownHandler>(h => h.OnPointerDown(pointer));
+		Send<IPointerDownHandler>(pointer.pressPosition, h => h.OnPointerDown(pointer));
 	}
 	public static void PointerDrag(Vector2 screenPos) {
 		if (pointer == null) return;
 		pointer.delta = screenPos - pointer.position; pointer.position = screenPos; Input.mousePosition = screenPos;
-		if (!dragging) { dragging = true; Send<IBeginDragHandler>(h => h.OnBeginDrag(pointer)); }
-		Send<IDragHandler>(h => h.OnDrag(pointer));
+		if (!dragging) { dragging = true; Send<IBeginDragHandler>(pointer.pressPosition, h => h.OnBeginDrag(pointer)); }
+		Send<IDragHandler>(pointer.pressPosition, h => h.OnDrag(pointer));
 	}
 	public static void PointerUp(Vector2 screenPos) {
 		if (pointer == null) PointerDown(screenPos);
 		pointer.delta = screenPos - pointer.position; pointer.position = screenPos; Input.mousePosition = screenPos; Input.pressed = false;
-		Send<IPointerUpHandler>(h => h.OnPointerUp(pointer));
-		if (!dragging) Send<IPointerClickHandler>(h => h.OnPointerClick(pointer));
-		else { Send<IDropHandler>(h => h.OnDrop(pointer)); Send<IEndDragHandler>(h => h.OnEndDrag(pointer)); }
+		Send<IPointerUpHandler>(pointer.pressPosition, h => h.OnPointerUp(pointer));
+		if (!dragging) Send<IPointerClickHandler>(pointer.pressPosition, h => h.OnPointerClick(pointer));
+		else { Send<IDropHandler>(pointer.position, h => h.OnDrop(pointer)); Send<IEndDragHandler>(pointer.pressPosition, h => h.OnEndDrag(pointer)); }
 		pointer = null;
 	}
-	static void Send<T>(Action<T> call) {
-		foreach (var m in behaviours.ToArray())
-			if (m is T h && !m.destroyed && m.isActiveAndEnabled)
-				try { call(h); } catch (Exception e) { Debug.LogException(e); }
+	static void Send<T>(Vector2 at, Action<T> call) {
+		var hs = behaviours.Where(m => m is T && !m.destroyed && m.isActiveAndEnabled).ToList();
+		var ui = hs.Where(m => m.go.Find(typeof(UI.Graphic)) != null && ((RectTransform)m.transform).sizeDelta.x > 0 && ((RectTransform)m.transform).sizeDelta.y > 0).ToList();
+		var tree = RootObjects.SelectMany(g => Tree(g.transform)).ToList();
+		var top = ui.Where(m => ((RectTransform)m.transform).rect.Contains(at - (Vector2)m.transform.position)).OrderBy(m => tree.IndexOf(m.transform)).LastOrDefault();
+		foreach (var m in hs)
+			if (!ui.Contains(m) || m == top)
+				try { call((T)(object)m); } catch (Exception e) { Debug.LogException(e); }
 	}
+	static IEnumerable<Transform> Tree(Transform t) => t.children.SelectMany(Tree).Prepend(t);
 
 	// life cycle
 	internal static void Wake(MonoBehaviour m) {

@@ -1,5 +1,6 @@
 // Stand-in for Unity's audio (UnityEngine): AudioClip and AudioSource. Nothing is heard: a source keeps its state,
-// logs "Play <clip name>" and is playing until the clip's length has passed on Time.time (or until stopped when looping).
+// logs "Play <clip name>" (and "Stop <clip name>" when stopped while playing) and is playing until the clip's length
+// has passed on Time.time (or until stopped when looping).
 using System;
 using System.Text;
 
@@ -33,6 +34,6 @@ public sealed class AudioSource : Behaviour {
 	public bool playOnAwake { get; set; } = true;
 	public bool isPlaying => start >= 0 && clip != null && (loop || Time.time - start < clip.length);
 	public void Play() { if (clip == null) return; start = Time.time; Debug.Log("Play " + clip.name); }
-	public void Stop() => start = -1;
+	public void Stop() { if (isPlaying) Debug.Log("Stop " + clip.name); start = -1; }
 }
 }

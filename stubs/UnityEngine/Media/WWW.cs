@@ -17,6 +17,7 @@ public class WWW : CustomYieldInstruction, IDisposable {
 
 	public WWW(string url) {
 		this.url = url;
+		if (string.IsNullOrEmpty(url)) { err = "<url> malformed"; done = true; return; } // as Unity: an error, not an exception
 		if (!url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) { Task.Run(Fetch); return; }
 		var p = url.Substring(5).TrimStart('/');
 		p = Path.IsPathRooted(p) ? p : "/" + p;

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events): Graphic/Image/RawImage/Text, Button/Toggle/InputField,
 // ScrollRect, GridLayoutGroup and UnityEvent. Nothing is drawn; the components keep what the code sets. They take no
-// pointer events (no raycasting here): a button's click is onClick.Invoke(), as the host's `call` does it.
+// pointer events: a button's click is onClick.Invoke(), as the host's `call` does it.
 using System;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -79,7 +79,11 @@ public class Toggle : Selectable {
 }
 
 public class InputField : Selectable {
-	public string text { get; set; } = "";
+	public class OnChangeEvent : UnityEvent<string> { }
+	OnChangeEvent changed;
+	string value = "";
+	public OnChangeEvent onValueChanged => UnityEventBase.Of(ref changed, this);
+	public string text { get => value; set { if (this.value == value) return; this.value = value; onValueChanged.Invoke(value); } }
 	public bool isFocused { get; private set; }
 	public void ActivateInputField() => isFocused = true;
 }

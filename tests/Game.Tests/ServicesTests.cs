@@ -1,0 +1,226 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace ServicesTestsOfServices {
+using Assert = Xunit.Assert; // src/ has an Assert of its own
+
+// Help, settings and "rate this app" (issue 16), deep links (17), sound (18), analytics and app pause/quit (20),
+// through the host; the log (Debug.Log, the analytics and store stand-ins) is read from the console.
+public class ServicesTests : IDisposable {
+	const string Link = "disneyjuniorplay://view/";
+	readonly string dir = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
+	readonly StringWriter log = new StringWriter();
+	readonly TextWriter stdout = Console.Out;
+
+	public ServicesTests() {
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "data"));
+		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dir, "cache"));
+		Directory.CreateDirectory(Path.Combine(dir, "cache"));
+		Console.SetOut(log);
+	}
+
+	public void Dispose() {
+		Console.SetOut(stdout);
+		App.Quit();
+		EngineHost.Reset();
+		SKPaymentQueue.TestClearPurchases();
+		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL" }) {
+			Environment.SetEnvironmentVariable(name, null);
+		}
+		PlayerPrefs.Reload();
+		Directory.Delete(dir, true);
+	}
+
+	static void Run(params string[] lines) {
+		foreach (var line in lines) {
+			App.RunLine(line);
+		}
+	}
+
+	// Starts the app (with a deep link) and lets the splash open the next scene.
+	static void Start(string link = null) {
+		App.Start(link);
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name != "Splash"));
+		Run("tick 30");
+	}
+
+	// A first run that makes the profile Ann and plays with her (she is the last-played child).
+	static void StartWithAnn() {
+		Start();
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
+			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 1",
+			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0");
+	}
+
+	static bool Shown(string path) {
+		return App.Find(path) != null;
+	}
+
+	static string Text(string path) {
+		return App.Find(path).GetComponent<Text>().text;
+	}
+
+	static AudioSource Music() {
+		return SoundManager.Instance.transform.Cast<Transform>().First(t => t.name == "Music/Background").GetComponent<AudioSource>();
+	}
+
+	[Fact]
+	public void HelpTabsShowFaqAndAboutAndOpenTheTermsAfterThePromptAndSettingsGoBackToTheMenu() {
+		Start();
+		Run("call Menu/Profiles Profiles.OpenStore", "call Canvas/ParentsArea ParentsAreaLayer.OnPinCorrect", "call Canvas/ParentsArea ParentsAreaLayer.OnHelpPressed");
+		const string help = "Canvas/ParentsArea/Help/";
+		Assert.Equal(("FAQ", "How do I download packs? Open the shop in the parents area."), (Text(help + "panelTitle"), Text(help + "panelText")));
+
+		Run("call " + help + "Tabs/About Toggle.isOn true");
+		Assert.Equal(("About", "Disney Junior Play. Contact customer service for help."), (Text(help + "panelTitle"), Text(help + "panelText")));
+
+		Run("call " + help + "Tabs/TOS Toggle.isOn true");
+		Assert.True(Shown(help + "exitPrompt"));
+		Assert.DoesNotContain("OpenURL", log.ToString());
+		Run("call " + help + "exitPrompt ExitPrompt.Confirm");
+		Assert.Contains("OpenURL https://example.com/terms", log.ToString());
+		Assert.False(Shown(help + "exitPrompt"));
+
+		Run("key escape", "key escape", "tick 30", "call Menu/Profiles Profiles.OpenKFTUSettings"); // help -> shop -> Menu
+		Assert.Equal("SettingsAndHelp", SceneManager.GetActiveScene().name);
+		Assert.True(Shown("SettingsAndHelp/Settings"));
+		Assert.False(Shown("SettingsAndHelp/Help"));
+		Run("key escape");
+		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheRateFlowAfterAPurchaseRatesOnYesAndLeadsToHelpOnNoAndIsNotOfferedAgain(bool enjoying) {
+		const string details = "Canvas/ParentsArea/Details";
+		StartWithAnn();
+		Start(Link + "packages/Disney.Calbevo.Packs.MickeyFriends"); // the shop's page of the pack
+		SKPaymentQueue.TestMarkPurchased("Cytera.Disneyjnr.Bundles.MickeyFriends");
+		Run("call Canvas/ParentsArea ParentsAreaLayer.OnPinCorrect", "call " + details + " ParentsPackDetailsLayer.BuyPressed");
+		Assert.True(App.TickUntil(() => Shown(details + "/BuyView/BuyingSuccessfulVariant"))); // bought and installed: the offer
+		var rate = App.Find(details).GetComponent<ParentsPackDetailsLayer>().RateThisAppView;
+
+		Run("call " + details + " ParentsPackDetailsLayer.StartRateThisAppFlow");
+		Assert.True(Shown(details + "/RateThisAppView/EnjoyinDJPView"));
+		Run("call " + details + " ParentsPackDetailsLayer.OnEnjoyingDPJ" + (enjoying ? "Yes" : "No") + "ButtonPressed");
+		Assert.True(Shown(details + "/RateThisAppView/" + (enjoying ? "RateThisApp" : "SorryToHearView")));
+		Run("call " + details + " ParentsPackDetailsLayer." + (enjoying ? "OnRateThisAppYesButtonPressed" : "OnSorryToHearYesButtonPressed"));
+
+		Assert.False(Shown(details + "/RateThisAppView"));
+		Assert.Equal(enjoying, RateThisAppViewController.AppWasRated);
+		Assert.Equal(enjoying, log.ToString().Contains("OpenURL http://play.google.com/store/apps/details?id=com.example.kidsplayapp"));
+		if (enjoying) { // back on the purchase's result, without the offer
+			Assert.True(Shown(details + "/BuyView/BuyingSuccessful"));
+			Assert.False(Shown(details + "/BuyView/BuyingSuccessfulVariant"));
+		} else {
+			Assert.True(Shown("Canvas/ParentsArea/Help"));
+		}
+		Assert.False(rate.CanShowRateThisApp());
+	}
+
+	[Fact]
+	public void SingleSegmentLinksOpenTheStoreOrTheLastChildsPackMenu() {
+		Start(Link + "store");
+		Assert.Equal("ParentsArea", SceneManager.GetActiveScene().name);
+
+		StartWithAnn();
+		Start(Link + "carousel");
+		Assert.Equal("Ann", ChildManager.CurrentChild.Name);
+		Assert.True(Shown("Menu/PackMenu/Content/Disney.Calbevo.Packs.DJFavourites"));
+		Assert.False(DeepLinkManager.Instance.IsDeeplinkValid);
+	}
+
+	[Fact]
+	public void PackageLinksOpenAnInstalledPacksAreaOrTheShopForAnother() {
+		StartWithAnn();
+		Start(Link + "packages/Disney.Calbevo.Packs.DJFavourites");
+		Assert.Equal("Disney.Calbevo.Packs.DJFavourites", ChildManager.CurrentChild.CurrentPack.packId);
+		Assert.True(Shown("Menu/PackArea"));
+		Assert.False(Shown("Menu/PackMenu"));
+
+		Start(Link + "packages/Disney.Calbevo.Packs.MickeyFriends");
+		Assert.Equal("ParentsArea", SceneManager.GetActiveScene().name);
+		Assert.Equal("Disney.Calbevo.Packs.MickeyFriends", ParentsAreaLayer.PackToBuy.packId);
+	}
+
+	[Theory]
+	[InlineData("http://view/store")]
+	[InlineData("disneyjuniorplay://open/store")]
+	[InlineData("disneyjuniorplay://view/packages/a/b")]
+	public void OtherLinksAreIgnoredAndTheAppStartsAsUsual(string link) {
+		Start(link);
+		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+		Assert.True(Shown("Menu/Profiles"));
+		Assert.False(Shown("Menu/PackMenu"));
+		Assert.False(DeepLinkManager.Instance.IsDeeplinkValid);
+	}
+
+	[Fact]
+	public void TheMusicAndVoiceOverSwitchesAreKeptAcrossARestart() {
+		Start();
+		Assert.True(Music().isPlaying);
+		Run("call SoundManager SoundManager.ToggleBackgroundMusic false", "call SoundManager SoundManager.ToggleVoiceOver false");
+		Assert.False(Music().isPlaying);
+
+		Start();
+		Assert.False(Music().isPlaying);
+		Assert.False(SoundManager.Instance.IsAudioCommentOn());
+		Run("call SoundManager SoundManager.ToggleBackgroundMusic true", "call SoundManager SoundManager.ToggleVoiceOver true");
+
+		Start();
+		Assert.True(Music().isPlaying);
+		Assert.True(SoundManager.Instance.IsAudioCommentOn());
+	}
+
+	[Fact]
+	public void GameSoundsPlayOnlyWithVoiceOversOn() {
+		Start();
+		string file = Path.Combine(AssetsServer.Default.GetPackPath("Disney.Calbevo.Packs.DJFavourites"), "sound.wav");
+		Run("call SoundManager SoundManager.LoadGameSound vo_test \"" + file + "\"", "call SoundManager SoundManager.ToggleVoiceOver false",
+			"call SoundManager SoundManager.PlayGameSound vo_test");
+		Assert.DoesNotContain("Play vo_test", log.ToString());
+		Assert.Equal(4f, SoundManager.Instance.GetGameSoundLength("vo_test")); // the wait used without a voice-over
+
+		Run("call SoundManager SoundManager.ToggleVoiceOver true", "call SoundManager SoundManager.PlayGameSound vo_test");
+		Assert.Contains("Play vo_test", log.ToString());
+		Assert.Equal(0.01f, SoundManager.Instance.GetGameSoundLength("vo_test"), 4); // 80 bytes of 8 kHz 8-bit mono
+	}
+
+	[Fact]
+	public void PacksContentsAndBundlesHaveAnalyticsIdsFromTheirNames() {
+		Start();
+		var pack = CoreData.Packs.Single();
+		foreach (var c in pack.Content) {
+			c.Pack = pack; // as the pack area does when it opens one
+		}
+		Assert.Equal("d_j_favourites", pack.DMOAnalyticsId);
+		Assert.Equal(new[] {
+			("d_j_favourites_catching", "catching_game"), ("d_j_favourites_whack", "whack_a_mole"), ("d_j_favourites_rubout", "rub_out_game"),
+			("d_j_favourites_sequence", "sequence_game"), ("d_j_favourites_placement", "placement_game"), ("d_j_favourites_stickers", "sticker"),
+		}, pack.Content.Select(c => (c.DMOAnalyticsId, c.DMOAnalyticsType)));
+		Assert.Equal(new[] { "d_j_favourites", "mickey_friends" }, CoreData.Bundles.Select(b => b.DMOAnalyticsId).OrderBy(x => x));
+	}
+
+	[Fact]
+	public void AGameLogsItsStartPauseShowsHelpAndLeavingLogsItsTiming() {
+		StartWithAnn();
+		Run("tick 30", "tap 568 320", "tick 45", "tap 568 320", "tick 90"); // the pack, then its first item: the catching game
+		Assert.Contains("[analytics] navigation_action {player_id=Ann0, button_pressed=content, from_location=pack_area, to_location=d_j_favourites_catching}", log.ToString());
+		Run("call Canvas/CatchingGameLayer/CommonUI CommonUIController.OnPanelButtonClick 0", "tick 30");
+		Assert.Contains("[analytics] game_action {context=d_j_favourites, player_id=0, action=start_game, type=catching_game, message=d_j_favourites_catching, level=0}", log.ToString());
+
+		Run("pause");
+		Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/HelpPanel"));
+		Assert.Contains("[analytics] timing {location=app, elapsed_time=", log.ToString());
+		Run("resume", "call Canvas/CatchingGameLayer/CommonUI CommonUIController.UIActionGenerated LeaveGame", "tick 30");
+		Assert.Contains("[analytics] timing {location=d_j_favourites_catching, elapsed_time=", log.ToString());
+		Assert.True(Shown("Menu/PackArea"));
+	}
+}
+}

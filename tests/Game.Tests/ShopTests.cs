@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests {
+using Assert = Xunit.Assert; // the app has its own global Assert
+
+// The parents' area (issue 14) and installing/deleting packs (issue 15) through the host.
+public class ShopTests : IDisposable {
+	const string Bundle = "Cytera.Disneyjnr.Bundles.MickeyFriends"; // the store id is the bundle id
+	const string PackId = "Disney.Calbevo.Packs.MickeyFriends";
+	readonly string dir = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
+	string failed;
+
+	public ShopTests() {
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "data"));
+		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dir, "cache"));
+		Directory.CreateDirectory(Path.Combine(dir, "cache"));
+		PackManager.OnFailDownloadingBundle += OnFail;
+		App.Start();
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+	}
+
+	public void Dispose() {
+		PackManager.OnFailDownloadingBundle -= OnFail;
+		SKPaymentQueue.TestClearPurchases();
+		App.Quit();
+		EngineHost.Reset();
+		Directory.Delete(dir, true);
+	}
+
+	void OnFail(string pack) => failed = pack;
+
+	static void Run(params string[] lines) {
+		foreach (var line in lines) {
+			App.RunLine(line);
+		}
+	}
+
+	static string TextOf(string path) => App.Find(path).GetComponent<Text>().text;
+
+	static void Answer(int delta) {
+		var q = TextOf("Canvas/ParentsArea/Pin/Question").Split(' '); // "a + ? = b" or "a - ? = b"
+		int a = int.Parse(q[0]), b = int.Parse(q[4]);
+		Run("call Canvas/ParentsArea/Pin ParentsAreaPinLayer.OnAnswerSelected " + ((q[1] == "+" ? b - a : a - b) + delta), "tick 40");
+	}
+
+	static void OpenShop() {
+		Run("call Menu/Profiles Profiles.OpenStore", "tick 5");
+		Answer(0);
+	}
+
+	static bool Installed() => File.Exists(Path.Combine(Configuration.GetPacksDirectory(), "MickeyFriends", "ok"));
+
+	static bool Purchased() => PlayerPrefs.GetString("packsPurchased").Contains(PackId);
+
+	[Fact]
+	public void TheGateStaysOnAWrongAnswerWithANewQuestionAndOpensTheShopOnTheRightOne() {
+		Run("call Menu/Profiles Profiles.OpenStore", "tick 5");
+		Assert.NotNull(App.Find("Canvas/ParentsArea/Pin"));
+		Answer(1);
+		Assert.Equal("", TextOf("Canvas/ParentsArea/Pin/InputField/Text")); // a new question, nothing typed
+		Assert.Null(App.Find("Canvas/ParentsArea/Shop"));
+
+		Answer(0);
+		Assert.Null(App.Find("Canvas/ParentsArea/Pin"));
+		var prices = App.Show().Split('\n').Where(l => l.Contains("Price")).Select(l => l.Trim());
+		Assert.Equal(new[] { "Price \"£1.99\"", "Price \"£2.99\"" }, prices);
+	}
+
+	[Fact]
+	public void BuyingWithTheUnpaidStoreInstallsNothingAndSaysThePurchaseFailed() {
+		OpenShop();
+		Run("call Canvas/ParentsArea/Shop/ShopCarousel ParentsShopCarousel.ClickListener 0", "tick 5");
+		Assert.Equal("Mickey and Friends", TextOf("Canvas/ParentsArea/Details/Title"));
+		Run("call Canvas/ParentsArea/Details ParentsPackDetailsLayer.BuyPressed", "tick 30");
+
+		string message = SmartLocalization.LanguageManager.Instance.GetTextValue("T_shopViewFailedToMakePurchaseMessage");
+		Assert.Equal(message, TextOf("Canvas/ParentsArea/Details/BuyView/Buying/DownloadLabel"));
+		Assert.False(Purchased());
+		Assert.False(Installed());
+		Assert.DoesNotContain(CoreData.Packs, p => p.packId == PackId);
+	}
+
+	[Fact]
+	public void AnOwnedPackInstallsFromTheServerAndIsDeletedAfterConfirmation() {
+		SKPaymentQueue.TestMarkPurchased(Bundle);
+		ShopManager.Instance.RetrieveProducts(() => {}, m => {});
+		PackManager.Instance.BuyBundle(CoreData.Bundles.First(b => b.bundleId == Bundle).product, m => {});
+		Assert.True(App.TickUntil(Purchased, 30));
+		Assert.False(Installed()); // bought outside the shop: installed on request
+
+		bool done = false;
+		PackManager.Instance.GetBundleCompletedDelegate = () => done = true;
+		PackManager.Instance.InstallPack(PackId);
+		Assert.True(App.TickUntil(() => done));
+		Assert.True(Installed());
+		Assert.Contains(CoreData.Packs, p => p.packId == PackId);
+
+		OpenShop();
+		Run("call Canvas/ParentsArea/Shop/ShopCarousel ParentsShopCarousel.ClickListener 0", "tick 5",
+			"call Canvas/ParentsArea/Details ParentsPackDetailsLayer.BuyPressed"); // the Delete button: asks first
+		Assert.NotNull(App.Find("Canvas/ParentsArea/Details/ConfirmDelete"));
+		Run("call Canvas/ParentsArea/Details ParentsPackDetailsLayer.DoDeletePack", "tick 5");
+		Assert.False(Directory.Exists(Path.Combine(Configuration.GetPacksDirectory(), "MickeyFriends")));
+		Assert.DoesNotContain(CoreData.Packs, p => p.packId == PackId);
+		Assert.DoesNotContain(PackId, PlayerPrefs.GetString("CoreData_Packs"));
+	}
+
+	[Fact]
+	public void ADownloadFailingWhileTheServerIsDownCallsOnFailAndARetryInstallsOnceItIsBack() {
+		App.Server.Stop();
+		PackManager.Instance.InstallPack(PackId);
+		Assert.True(App.TickUntil(() => failed != null, 300));
+		Assert.Equal(PackId, failed);
+		Assert.False(Installed());
+
+		App.Server.Start();
+		PackManager.Instance.RestartCurrentDownload();
+		Assert.True(App.TickUntil(Installed));
+	}
+}
+}
