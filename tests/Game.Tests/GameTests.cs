@@ -219,18 +219,18 @@ public class GameTests : IDisposable {
 		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
 	}
 
+	static AudioSource GameSound(string id) {
+		return Field<Dictionary<string, AudioSource>>(SoundManager.Instance, "gameSounds")[id];
+	}
+
 	[Fact]
-	public void SequenceTappedInOrderEndsTheGameAndAWrongTapLetsTheChildRetry() {
+	public void SequenceShownIsTappedInOrderToGameOver() {
 		var layer = Play<SequenceGameLayer>("sequencegame", "GameSequence");
 		var level = (SequenceLevelModel)layer.Model.Levels[0];
 		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30 * 20));
+		Assert.True(layer.Game.transform.Find("Replay").gameObject.activeSelf);
 		var target = Field<List<int>>(layer, "TargetSequence");
 		Assert.Equal(level.SequenceLength, target.Count);
-
-		Tap(layer, level.SequenceItems[(target[0] + 1) % level.SequenceItems.Count].HitArea.center);
-		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30));
-		Assert.Equal(0, Field<int>(layer, "SequenceNum"));
-
 		foreach (int index in target) {
 			Tap(layer, level.SequenceItems[index].HitArea.center);
 			TickUntil(() => Field<bool>(layer, "IsPlaying") || layer.IsGameOver, 30);
@@ -239,24 +239,49 @@ public class GameTests : IDisposable {
 	}
 
 	[Fact]
-	public void PlacingEveryItemOnItsTargetEndsTheGameAndAWrongTargetSendsItBack() {
+	public void AWrongSequenceTapPlaysWrongAndAVoiceOverAndTheChildTriesAgain() {
+		var layer = Play<SequenceGameLayer>("sequencegame", "GameSequence");
+		var level = (SequenceLevelModel)layer.Model.Levels[0];
+		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30 * 20));
+		var wrong = level.SequenceItems[(Field<List<int>>(layer, "TargetSequence")[0] + 1) % level.SequenceItems.Count];
+		Tap(layer, wrong.HitArea.center);
+		var image = layer.Game.transform.Find("Container/" + wrong.Name).GetComponent<UnityEngine.UI.Image>();
+		Assert.Same(SpriteCache.Instance.Cache[wrong.Name + "_wrong_1.png"].Sprite, image.sprite);
+		Assert.True(GameSound("vo_wrong1").isPlaying);
+		Assert.True(TickUntil(() => Field<bool>(layer, "IsPlaying"), 30));
+		Assert.Equal(0, Field<int>(layer, "SequenceNum"));
+	}
+
+	// Drags the carousel item up out of the carousel (picking it up) and onto the point.
+	static void DragOnto(PlacementGameLayer layer, PlacementGameSource source, Vector2 point) {
+		var at = source.GetComponent<RectTransform>().anchoredPosition;
+		Drag(layer, at, at + new Vector2(0, 20), point);
+	}
+
+	[Fact]
+	public void PlacingEveryItemOnItsTargetEndsTheGameWithASticker() {
 		var layer = Play<PlacementGameLayer>("placementgame", "GamePlacement");
 		var level = (PlacementLevelModel)layer.Model.Levels[0];
-		var sources = UnityEngine.Object.FindObjectsOfType<PlacementGameSource>();
-		Vector2 At(PlacementGameSource s) => s.GetComponent<RectTransform>().anchoredPosition;
-
-		var first = sources.First(s => s.Item.Target == 0);
-		Drag(layer, At(first), At(first) + new Vector2(0, 20), level.targets[1]);
-		Tick(2);
-		Assert.True(first.gameObject.activeSelf);
-		Assert.False(layer.IsDragging);
-
-		foreach (var source in sources) {
-			Drag(layer, At(source), At(source) + new Vector2(0, 20), level.targets[source.Item.Target]);
-			Tick(2);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<PlacementGameLayer>()); // its items and targets carry no layer
+		foreach (var source in UnityEngine.Object.FindObjectsOfType<PlacementGameSource>()) {
+			DragOnto(layer, source, level.targets[source.Item.Target]);
 			Assert.False(source.gameObject.activeSelf);
+			Assert.True(GameSound("vo_encourage1").isPlaying);
+			Tick(2);
 		}
 		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
+		Assert.True(TickUntil(() => child.Stickers.Count == 1, 30 * 10));
+	}
+
+	[Fact]
+	public void AnItemDroppedOnAnotherTargetGoesBackToTheCarousel() {
+		var layer = Play<PlacementGameLayer>("placementgame", "GamePlacement");
+		var level = (PlacementLevelModel)layer.Model.Levels[0];
+		var source = UnityEngine.Object.FindObjectsOfType<PlacementGameSource>().First(s => s.Item.Target == 0);
+		DragOnto(layer, source, level.targets[1]);
+		Assert.True(source.gameObject.activeSelf);
+		Assert.False(layer.IsDragging);
+		Assert.All(UnityEngine.Object.FindObjectsOfType<PlacementGameTarget>(), t => Assert.Null(t.Item));
 	}
 
 	[Fact]
