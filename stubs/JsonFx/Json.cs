@@ -65,7 +65,6 @@ namespace JsonFx.Json {
 	public class JsonWriter {
 		readonly StringBuilder output;
 
-		public JsonWriter(StringBuilder output) : this(output, null) {}
 		public JsonWriter(StringBuilder output, JsonWriterSettings settings) { this.output = output; }
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };

@@ -24,11 +24,6 @@ namespace SmartLocalization {
 		}
 
 		// loads the language's texts and tells the listeners
-		public void ChangeLanguage(string languageCode) {
-			Load(languageCode);
-			OnChangeLanguage?.Invoke(this);
-		}
-
 		void Load(string code) {
 			string path = FindFile(code) ?? throw new FileNotFoundException("no localization file for language " + code, "Localization/" + code + ".txt");
 			texts.Clear();

@@ -29,7 +29,7 @@ public class SKPayment {
 }
 
 public class SKPaymentTransaction {
-	public enum States { Purchasing, Purchased, Failed, Restored, Deferred }
+	public enum States { Purchased, Failed, Restored }
 	public States TransactionState { get; internal set; }
 	public SKPayment Payment { get; internal set; }
 }

@@ -21,7 +21,6 @@ public abstract class CustomYieldInstruction : IEnumerator {
 
 public sealed class Coroutine : YieldInstruction {
 	internal MonoBehaviour owner;
-	internal IEnumerator routine;
 	internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 	internal object wait;
 	internal float until;

@@ -6,7 +6,6 @@ namespace UnityEngine {
 public static class Mathf {
 	public const float PI = M.PI, Rad2Deg = 180f / M.PI, Deg2Rad = M.PI / 180f;
 	public static float Abs(float f) => M.Abs(f);
-	public static int Abs(int i) => Math.Abs(i);
 	public static float Sin(float f) => M.Sin(f);
 	public static float Cos(float f) => M.Cos(f);
 	public static float Acos(float f) => M.Acos(f);
@@ -35,9 +34,7 @@ public struct Vector2 : IEquatable<Vector2> {
 	public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 	public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-	public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
 	public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-	public static Vector2 operator *(float d, Vector2 a) => a * d;
 	public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 	public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1E-05f;
 	public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
@@ -61,10 +58,7 @@ public struct Vector3 : IEquatable<Vector3> {
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 	public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-	public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 	public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-	public static Vector3 operator *(float d, Vector3 a) => a * d;
-	public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
 	public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1E-05f;
 	public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 	public bool Equals(Vector3 o) => x == o.x && y == o.y && z == o.z;
@@ -109,7 +103,6 @@ public struct Rect {
 	public Vector2 center => new Vector2(x + width / 2, y + height / 2);
 	public Vector2 size => new Vector2(width, height);
 	public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-	public bool Contains(Vector3 p) => Contains((Vector2)p);
 	public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
 }
 

@@ -33,10 +33,8 @@ public class Object {
 public sealed class GameObject : Object {
 	internal readonly List<Component> comps = new List<Component>();
 	internal bool active = true, ddol;
-	public GameObject() : this("New Game Object") { }
 	public GameObject(string name) { this.name = name; transform = new RectTransform { go = this }; comps.Add(transform); EngineHost.all.Add(this); }
 	public Transform transform { get; }
-	public GameObject gameObject => this;
 	public bool activeSelf => active;
 	public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 	public void SetActive(bool value) {
@@ -70,7 +68,6 @@ public class Component : Object {
 	public override string name { get => go?.name; set => go.name = value; }
 	public Component GetComponent(Type type) => go.GetComponent(type);
 	public T GetComponent<T>() => go.GetComponent<T>();
-	public Component[] GetComponents(Type type) => go.GetComponents(type);
 	public T[] GetComponents<T>() => go.GetComponents<T>();
 }
 
@@ -107,11 +104,10 @@ public class MonoBehaviour : Behaviour {
 	}
 	public Coroutine StartCoroutine(IEnumerator routine) {
 		if (!go.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!"); return null; }
-		var c = new Coroutine { owner = this, routine = routine }; c.stack.Push(routine);
+		var c = new Coroutine { owner = this }; c.stack.Push(routine);
 		EngineHost.coroutines.Add(c); c.Run(); return c;
 	}
 	public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-	public void StopCoroutine(IEnumerator routine) { foreach (var c in EngineHost.coroutines.Where(c => c.owner == this && c.routine == routine).ToArray()) c.Stop(); }
 	public void StopAllCoroutines() { foreach (var c in EngineHost.coroutines.Where(c => c.owner == this).ToArray()) c.Stop(); }
 	public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
 	public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.invokes.Add(new EngineHost.Inv { m = this, name = methodName, at = Time.time + time, rate = repeatRate });

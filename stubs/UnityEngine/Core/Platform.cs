@@ -19,10 +19,10 @@ public static class Random {
 	public static float value => (float)rng.NextDouble();
 }
 
-public enum KeyCode { None = 0, Escape = 27 }
-public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+public enum KeyCode { Escape = 27 }
+public enum DeviceOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
+public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
+public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
 public static class Input {
 	internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();

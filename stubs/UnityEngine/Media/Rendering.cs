@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
 public class Material : Object {
 	readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-	public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 	public void SetTexture(string name, Texture value) => textures[name] = value;
 	public Texture GetTexture(string name) => textures.TryGetValue(name, out var t) ? t : null;
 }
@@ -24,7 +23,6 @@ public sealed class Animator : Behaviour {
 	Params bools; // a copy made by Instantiate starts with its own parameters
 	Params Bools => bools != null && ReferenceEquals(bools.owner, this) ? bools : bools = new Params { owner = this };
 	public void SetBool(string name, bool value) => Bools[name] = value;
-	public bool GetBool(string name) => Bools.TryGetValue(name, out var v) && v;
 }
 
 public sealed class Animation : Behaviour {

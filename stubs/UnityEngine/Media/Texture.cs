@@ -6,8 +6,8 @@ using StbImageSharp;
 using Writer = StbImageWriteSharp;
 
 namespace UnityEngine {
-public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-public enum FilterMode { Point, Bilinear, Trilinear }
+public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+public enum FilterMode { Point, Bilinear }
 public enum TextureWrapMode { Repeat, Clamp }
 
 public class Texture : Object {
@@ -43,8 +43,6 @@ public class Texture2D : Texture {
 	public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) {
 		for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) Set(Index(x + i, y + j), colors[j * blockWidth + i]);
 	}
-	public Color32[] GetPixels32() => Array.ConvertAll(GetPixels(), c => (Color32)c);
-	public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length; i++) Set(i * 4, colors[i]); }
 	// raw data in the texture's own format (ARGB32: a,r,g,b; RGBA32: r,g,b,a; RGB24: r,g,b)
 	public void LoadRawTextureData(byte[] data) {
 		int n = format == TextureFormat.RGB24 ? 3 : 4;

@@ -43,7 +43,6 @@ public class WWW : CustomYieldInstruction, IDisposable {
 	public override bool keepWaiting => !done;
 	public string error => done ? err : null;
 	public byte[] bytes => done && data != null ? data : new byte[0];
-	public string text => System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
 	public float progress => done ? 1 : total > 0 ? (float)Interlocked.Read(ref received) / total : 0;
 	string FileName => Path.GetFileName(Uri.UnescapeDataString(url.Split('?')[0]));
 	public Texture2D texture { get { var t = new Texture2D(2, 2) { name = FileName }; t.LoadImage(bytes); return t; } }

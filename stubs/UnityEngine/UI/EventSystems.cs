@@ -3,9 +3,7 @@
 // which the code names only in `using` lines.
 namespace UnityEngine.EventSystems {
 public abstract class UIBehaviour : MonoBehaviour { }
-public class EventSystem : UIBehaviour {
-	public static EventSystem current { get; set; }
-}
+public class EventSystem : UIBehaviour { }
 public class BaseEventData {
 	public BaseEventData(EventSystem eventSystem = null) { }
 	public virtual void Reset() { } // nothing is marked used here

@@ -17,15 +17,12 @@ public abstract class UnityEventBase {
 public class UnityEvent : UnityEventBase {
 	UnityAction calls;
 	public void AddListener(UnityAction call) => calls += call;
-	public void RemoveListener(UnityAction call) => calls -= call;
 	public void RemoveAllListeners() => calls = null;
 	public void Invoke() => calls?.Invoke();
 }
 public class UnityEvent<T0> : UnityEventBase {
 	UnityAction<T0> calls;
 	public void AddListener(UnityAction<T0> call) => calls += call;
-	public void RemoveListener(UnityAction<T0> call) => calls -= call;
-	public void RemoveAllListeners() => calls = null;
 	public void Invoke(T0 arg0) => calls?.Invoke(arg0);
 }
 }
