@@ -8,21 +8,15 @@ using Xunit;
 namespace Game.Tests {
 using Assert = Xunit.Assert; // the app has its own global Assert
 
-public class ContentServerTests {
+public class ContentServerTests : TestDataFolder {
 	const string DefaultPack = "Disney.Calbevo.Packs.DJFavourites";
 
 	[Fact]
 	public void FirstInstallDownloadsShopDataAndDefaultPack() {
-		var data = Path.Combine(Path.GetTempPath(), "content-test-" + Guid.NewGuid().ToString("N"));
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(data, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(data, "cache"));
-		Directory.CreateDirectory(Path.Combine(data, "cache"));
 		var server = new ContentServer();
 		server.Start();
 		Environment.SetEnvironmentVariable("AMPS_SERVER_URL", server.BaseUrl);
 		try {
-			EngineHost.Reset();
-			PlayerPrefs.Reload();
 			AssetsServer.Default = new UnityAmpsAssetsServer();
 			CoreData.Packs.Clear();
 			CoreData.PackShopItems.Clear();
@@ -52,9 +46,6 @@ public class ContentServerTests {
 			Assert.False(File.Exists(pm.GetTempPackPath(DefaultPack)));
 		} finally {
 			server.Stop();
-			EngineHost.Reset();
-			Environment.SetEnvironmentVariable("AMPS_SERVER_URL", null);
-			Directory.Delete(data, true);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
+using Game.Tests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,54 +14,13 @@ namespace GameFlowTestsOfGames {
 
 	// The shell every mini-game runs in (issue 7): level panel, leave panel, game over and sticker award,
 	// and the catcher's limits and clock item (issue 8), on the sample pack installed as the splash leaves it.
-	public class GameFlowTests : IDisposable {
-		const string PackId = "Disney.Calbevo.Packs.DJFavourites";
-		readonly string dataDir = Path.Combine(Path.GetTempPath(), "flow-tests-" + Guid.NewGuid().ToString("N"));
-		readonly Child child = new Child { Name = "Ann" };
+	public class GameFlowTests : TestDataFolder {
+		const string PackId = SamplePack.Id;
+		readonly Child child;
 		Pack pack;
 
 		public GameFlowTests() {
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataDir, "data"));
-			Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dataDir, "cache"));
-			PlayerPrefs.Reload();
-			EngineHost.Reset();
-			CoreData.Packs.Clear();
-			AssetsServer.Default = new UnityAmpsAssetsServer();
-			string from = Path.Combine(AppContext.BaseDirectory, "content", "DJFavourites_en_1136x640", "DJFavourites");
-			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) {
-				string to = Path.Combine(AssetsServer.Default.GetPackPath(PackId), Path.GetRelativePath(from, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(file, to);
-			}
-			EngineHost.SceneBuilder = Scenes.Build;
-			Scenes.CreateAppObjects();
-			ChildManager.Instance.AddChild(child);
-			ChildManager.CurrentChild = child;
-		}
-
-		public void Dispose() {
-			EngineHost.Reset();
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-			Environment.SetEnvironmentVariable("GAME_CACHE_PATH", null);
-			PlayerPrefs.Reload();
-			Directory.Delete(dataDir, true);
-		}
-
-		static void Tick(int frames) {
-			for (int i = 0; i < frames; i++) {
-				EngineHost.Tick();
-			}
-		}
-
-		static bool TickUntil(Func<bool> done, int frames = 3000) {
-			for (int i = 0; i < frames && !done(); i++) {
-				EngineHost.Tick();
-			}
-			return done();
-		}
-
-		static bool Active(string path) {
-			return App.Find(path) != null;
+			child = SamplePack.Install();
 		}
 
 		// Opens the game scene of the pack's content of the type, up to its level panel (or its start).
@@ -101,21 +61,21 @@ namespace GameFlowTestsOfGames {
 		public void EachGameOverAwardsTheNextStickerAndSavesItForTheChild() {
 			StarsOnly();
 			var layer = Open<CatchingGameLayer>("catchinggame", "GameCatching");
-			Assert.True(Active("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
+			Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
 			Click(layer, 0);
-			Assert.True(Active("Canvas/CatchingGameLayer/CommonUI/ProgressBar"));
+			Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/ProgressBar"));
 			Assert.True(TickUntil(() => layer.ContentState == ContentStateTypes.Playing, 300));
 
 			string key = child.IdNum + PackId + ".StickersOwned";
 			foreach (string sticker in new[] { "sticker_catching1.png", "sticker_catching2.png" }) {
 				Assert.True(TickUntil(() => layer.IsGameOver, 30 * 12));
 				Assert.True(layer.EndBoard.activeSelf);
-				Assert.True(Active("Canvas/CatchingGameLayer/CommonUI/Score") || Active("Canvas/CatchingGameLayer/CommonUI/TryAgain"));
-				Assert.True(TickUntil(() => Active("Canvas/CatchingGameLayer/CommonUI/WellDoneStickerPanel"), 30 * 10));
+				Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/Score") || Shown("Canvas/CatchingGameLayer/CommonUI/TryAgain"));
+				Assert.True(TickUntil(() => Shown("Canvas/CatchingGameLayer/CommonUI/WellDoneStickerPanel"), 30 * 10));
 				Assert.Contains(child.Stickers, s => s.Image == sticker && s.ContentTitle == "Catch the Stars");
 				Assert.Contains(sticker, PlayerPrefs.GetString(key));
 				Click(layer, -12); // play again: the level panel, then the same level
-				Assert.True(Active("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
+				Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
 				PlayLevel(layer, 0);
 			}
 			Assert.Equal(2, child.Stickers.Count);
@@ -129,8 +89,8 @@ namespace GameFlowTestsOfGames {
 				child.AddStickersObject(sticker);
 			}
 			PlayLevel(layer, 0);
-			Assert.True(TickUntil(() => Active("Canvas/CatchingGameLayer/CommonUI/WellDonePanel"), 30 * 20));
-			Assert.False(Active("Canvas/CatchingGameLayer/CommonUI/WellDoneStickerPanel"));
+			Assert.True(TickUntil(() => Shown("Canvas/CatchingGameLayer/CommonUI/WellDonePanel"), 30 * 20));
+			Assert.False(Shown("Canvas/CatchingGameLayer/CommonUI/WellDoneStickerPanel"));
 			Assert.Equal(2, child.Stickers.Count);
 		}
 
@@ -139,7 +99,7 @@ namespace GameFlowTestsOfGames {
 			child.AddStickersObject(new Sticker { Image = "sticker_whack1.png", ContentTitle = "Whack a Mole", ContentType = "whackamole" });
 			Open<WhackGameLayer>("whackamole", "GameWhackAMole");
 			string panel = "Canvas/WhackGameLayer/CommonUI/ChooseLevelPanel/";
-			Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(i => Active(panel + "Level" + i + "/Lock")));
+			Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(i => Shown(panel + "Level" + i + "/Lock")));
 			Assert.False(App.Find(panel + "Level3").GetComponent<Button>().interactable);
 		}
 
@@ -149,7 +109,7 @@ namespace GameFlowTestsOfGames {
 			EditContent("Catching", json => json["levels"].AsArray().RemoveAt(1));
 			var layer = Open<CatchingGameLayer>("catchinggame", "GameCatching");
 			Assert.True(TickUntil(() => layer.ContentState == ContentStateTypes.Playing, 300));
-			Assert.False(Active("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
+			Assert.False(Shown("Canvas/CatchingGameLayer/CommonUI/ChooseLevelPanel"));
 		}
 
 		[Fact]
@@ -158,15 +118,15 @@ namespace GameFlowTestsOfGames {
 			var layer = Open<CatchingGameLayer>("catchinggame", "GameCatching");
 			PlayLevel(layer, 0);
 			App.RunLine("key escape");
-			Assert.True(Active("Canvas/CatchingGameLayer/CommonUI/LeaveGamePanel"));
+			Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/LeaveGamePanel"));
 			Assert.True(layer.IsPaused);
 			Click(layer, -2);
-			Assert.False(Active("Canvas/CatchingGameLayer/CommonUI/LeaveGamePanel"));
+			Assert.False(Shown("Canvas/CatchingGameLayer/CommonUI/LeaveGamePanel"));
 			Assert.False(layer.IsPaused);
 			App.RunLine("key escape");
 			Click(layer, -3);
 			Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-			Assert.True(Active("Menu/PackArea"));
+			Assert.True(Shown("Menu/PackArea"));
 		}
 
 		[Fact]

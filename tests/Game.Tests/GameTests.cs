@@ -1,8 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using Game.Tests;
 using SpriteLib;
 using UnityEngine;
 using Xunit;
@@ -13,59 +12,16 @@ using Assert = Xunit.Assert; // src/ has an Assert of its own
 
 // The games (issues 2, 8-13) on the sample pack, installed as the splash would leave it,
 // and the sprite sheets and animation renderer (issue 19).
-public class GameTests : IDisposable {
-	const string PackId = "Disney.Calbevo.Packs.DJFavourites";
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-	readonly Func<string, bool> oldBuilder = EngineHost.SceneBuilder;
+public class GameTests : TestDataFolder {
+	const string PackId = SamplePack.Id;
 	readonly Pack pack;
-	readonly Child child = new Child { Name = "Ann" };
+	readonly Child child;
 
 	public GameTests() {
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataDir, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dataDir, "cache"));
-		PlayerPrefs.Reload();
-		EngineHost.Reset();
-		CoreData.Packs.Clear();
-		AssetsServer.Default = new UnityAmpsAssetsServer();
-		string from = Path.Combine(AppContext.BaseDirectory, "content", "DJFavourites_en_1136x640", "DJFavourites");
-		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) {
-			string to = Path.Combine(AssetsServer.Default.GetPackPath(PackId), Path.GetRelativePath(from, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(to));
-			File.Copy(file, to);
-		}
-		EngineHost.SceneBuilder = Scenes.Build;
-		Scenes.CreateAppObjects();
+		child = SamplePack.Install();
 		pack = PackManager.Instance.ParsePackWithName(PackId);
 		CoreData.Packs.Add(pack);
-		ChildManager.Instance.AddChild(child);
-		ChildManager.CurrentChild = child;
 		child.CurrentPack = pack;
-	}
-
-	public void Dispose() {
-		EngineHost.Reset();
-		EngineHost.SceneBuilder = oldBuilder;
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", null);
-		PlayerPrefs.Reload();
-		Directory.Delete(dataDir, true);
-	}
-
-	static void Tick(int frames) {
-		for (int i = 0; i < frames; i++) {
-			EngineHost.Tick();
-		}
-	}
-
-	static bool TickUntil(Func<bool> done, int frames = 3000) {
-		for (int i = 0; i < frames && !done(); i++) {
-			EngineHost.Tick();
-		}
-		return done();
-	}
-
-	static T Field<T>(object o, string name) {
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 	}
 
 	// The screen point of a point in the layer's coordinates (origin bottom-left), as the game layers convert back.

@@ -1,24 +1,11 @@
 namespace GameTests; // inside a namespace Xunit's Assert is found before src's global Assert
 
-using System;
-using System.IO;
+using Game.Tests;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 // The start (host/): scene loading from the first scene, and the typed lines.
-public class HostTests : IDisposable {
-	readonly string dir = Path.Combine(Path.GetTempPath(), "host-tests-" + Guid.NewGuid().ToString("N"));
-
-	public HostTests() {
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dir, "cache"));
-	}
-
-	public void Dispose() {
-		App.Quit();
-		Directory.Delete(dir, true);
-	}
-
+public class HostTests : TestDataFolder {
 	[Fact]
 	public void StartsOnTheSplashWhichLoadsItsDataThenOpensTheProfileScreen() {
 		App.Start();
@@ -35,17 +22,13 @@ public class HostTests : IDisposable {
 	[Fact]
 	public void ALineThatFailsIsReportedAndTheRunGoesOn() {
 		App.Start();
-		var output = new StringWriter();
-		var stdout = Console.Out;
-		Console.SetOut(output);
-		try {
+		var output = new ConsoleLog();
+		using (output) {
 			Assert.True(App.RunLine("call DeepLinkManager NoSuchComponent.Show"));
 			Assert.True(App.RunLine("jump 3"));
 			Assert.True(App.RunLine("call DeepLinkManager DeepLinkManager.onDeeplink disneyjuniorplay://view/store"));
 			Assert.True(App.RunLine("show"));
 			Assert.False(App.RunLine("quit"));
-		} finally {
-			Console.SetOut(stdout);
 		}
 		var text = output.ToString();
 		Assert.Contains("Error: call DeepLinkManager NoSuchComponent.Show: no component NoSuchComponent on DeepLinkManager", text);

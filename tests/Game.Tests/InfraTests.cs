@@ -26,26 +26,7 @@ class InfraBindingsServer : AssetsServer {
 	public override string GetPackPath(string packName, string language) { throw new NotSupportedException(); }
 }
 
-public class InfraTests : IDisposable {
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "infra-tests-" + Guid.NewGuid().ToString("N"));
-	readonly string oldDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-	readonly Func<string, bool> oldBuilder = EngineHost.SceneBuilder;
-
-	public InfraTests() {
-		Directory.CreateDirectory(dataDir);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataDir);
-		PlayerPrefs.Reload();
-		EngineHost.Reset();
-	}
-
-	public void Dispose() {
-		EngineHost.Reset();
-		EngineHost.SceneBuilder = oldBuilder;
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", oldDataPath);
-		PlayerPrefs.Reload();
-		Directory.Delete(dataDir, true);
-	}
-
+public class InfraTests : TestDataFolder {
 	[Fact]
 	public void ContentValuesParseAsTheGamesReadThem() {
 		var culture = CultureInfo.CurrentCulture;

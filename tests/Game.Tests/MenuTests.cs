@@ -1,6 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
+using Game.Tests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -12,31 +12,7 @@ using Assert = Xunit.Assert; // src/ has an Assert of its own
 
 // The Menu scene's jobs through the host: profiles (issue 5), pack menu -> pack area -> game (issue 6),
 // and the splash without a server (issue 4).
-public class MenuTests : IDisposable {
-	readonly string dataDir = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-
-	public MenuTests() {
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dataDir, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dataDir, "cache"));
-		Directory.CreateDirectory(Path.Combine(dataDir, "cache"));
-	}
-
-	public void Dispose() {
-		App.Quit();
-		EngineHost.Reset();
-		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL", "CONTENT_SERVER_PORT" }) {
-			Environment.SetEnvironmentVariable(name, null);
-		}
-		PlayerPrefs.Reload();
-		Directory.Delete(dataDir, true);
-	}
-
-	static void Run(params string[] lines) {
-		foreach (var line in lines) {
-			App.RunLine(line);
-		}
-	}
-
+public class MenuTests : TestDataFolder {
 	static void StartToProfiles() {
 		App.Start();
 		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
@@ -55,7 +31,7 @@ public class MenuTests : IDisposable {
 	}
 
 	static string SlotName(int slot) {
-		return App.Find("Menu/Profiles/Center/Profile" + slot + "/Name").GetComponent<Text>().text;
+		return TextOf("Menu/Profiles/Center/Profile" + slot + "/Name");
 	}
 
 	[Fact]

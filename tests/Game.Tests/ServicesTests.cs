@@ -1,9 +1,8 @@
-using System;
 using System.IO;
 using System.Linq;
+using Game.Tests;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace ServicesTestsOfServices {
@@ -11,35 +10,13 @@ using Assert = Xunit.Assert; // src/ has an Assert of its own
 
 // Help, settings and "rate this app" (issue 16), deep links (17), sound (18), analytics and app pause/quit (20),
 // through the host; the log (Debug.Log, the analytics and store stand-ins) is read from the console.
-public class ServicesTests : IDisposable {
+public class ServicesTests : TestDataFolder {
 	const string Link = "disneyjuniorplay://view/";
-	readonly string dir = Path.Combine(Path.GetTempPath(), "services-tests-" + Guid.NewGuid().ToString("N"));
-	readonly StringWriter log = new StringWriter();
-	readonly TextWriter stdout = Console.Out;
+	readonly ConsoleLog log = new ConsoleLog();
 
-	public ServicesTests() {
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dir, "cache"));
-		Directory.CreateDirectory(Path.Combine(dir, "cache"));
-		Console.SetOut(log);
-	}
-
-	public void Dispose() {
-		Console.SetOut(stdout);
-		App.Quit();
-		EngineHost.Reset();
-		SKPaymentQueue.TestClearPurchases();
-		foreach (var name in new[] { "GAME_DATA_PATH", "GAME_CACHE_PATH", "AMPS_SERVER_URL" }) {
-			Environment.SetEnvironmentVariable(name, null);
-		}
-		PlayerPrefs.Reload();
-		Directory.Delete(dir, true);
-	}
-
-	static void Run(params string[] lines) {
-		foreach (var line in lines) {
-			App.RunLine(line);
-		}
+	public override void Dispose() {
+		log.Dispose();
+		base.Dispose();
 	}
 
 	// Starts the app (with a deep link) and lets the splash open the next scene.
@@ -57,14 +34,6 @@ public class ServicesTests : IDisposable {
 			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0");
 	}
 
-	static bool Shown(string path) {
-		return App.Find(path) != null;
-	}
-
-	static string Text(string path) {
-		return App.Find(path).GetComponent<Text>().text;
-	}
-
 	static AudioSource Music() {
 		return SoundManager.Instance.transform.Cast<Transform>().First(t => t.name == "Music/Background").GetComponent<AudioSource>();
 	}
@@ -74,10 +43,10 @@ public class ServicesTests : IDisposable {
 		Start();
 		Run("call Menu/Profiles Profiles.OpenStore", "call Canvas/ParentsArea ParentsAreaLayer.OnPinCorrect", "call Canvas/ParentsArea ParentsAreaLayer.OnHelpPressed");
 		const string help = "Canvas/ParentsArea/Help/";
-		Assert.Equal(("FAQ", "How do I download packs? Open the shop in the parents area."), (Text(help + "panelTitle"), Text(help + "panelText")));
+		Assert.Equal(("FAQ", "How do I download packs? Open the shop in the parents area."), (TextOf(help + "panelTitle"), TextOf(help + "panelText")));
 
 		Run("call " + help + "Tabs/About Toggle.isOn true");
-		Assert.Equal(("About", "Disney Junior Play. Contact customer service for help."), (Text(help + "panelTitle"), Text(help + "panelText")));
+		Assert.Equal(("About", "Disney Junior Play. Contact customer service for help."), (TextOf(help + "panelTitle"), TextOf(help + "panelText")));
 
 		Run("call " + help + "Tabs/TOS Toggle.isOn true");
 		Assert.True(Shown(help + "exitPrompt"));

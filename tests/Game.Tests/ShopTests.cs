@@ -1,47 +1,30 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
 using Assert = Xunit.Assert; // the app has its own global Assert
 
 // The parents' area (issue 14) and installing/deleting packs (issue 15) through the host.
-public class ShopTests : IDisposable {
+public class ShopTests : TestDataFolder {
 	const string Bundle = "Cytera.Disneyjnr.Bundles.MickeyFriends"; // the store id is the bundle id
 	const string PackId = "Disney.Calbevo.Packs.MickeyFriends";
-	readonly string dir = Path.Combine(Path.GetTempPath(), "shop-tests-" + Guid.NewGuid().ToString("N"));
 	string failed;
 
 	public ShopTests() {
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "data"));
-		Environment.SetEnvironmentVariable("GAME_CACHE_PATH", Path.Combine(dir, "cache"));
-		Directory.CreateDirectory(Path.Combine(dir, "cache"));
 		PackManager.OnFailDownloadingBundle += OnFail;
 		App.Start();
 		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
 	}
 
-	public void Dispose() {
+	public override void Dispose() {
 		PackManager.OnFailDownloadingBundle -= OnFail;
-		SKPaymentQueue.TestClearPurchases();
-		App.Quit();
-		EngineHost.Reset();
-		Directory.Delete(dir, true);
+		base.Dispose();
 	}
 
 	void OnFail(string pack) => failed = pack;
-
-	static void Run(params string[] lines) {
-		foreach (var line in lines) {
-			App.RunLine(line);
-		}
-	}
-
-	static string TextOf(string path) => App.Find(path).GetComponent<Text>().text;
 
 	static void Answer(int delta) {
 		var q = TextOf("Canvas/ParentsArea/Pin/Question").Split(' '); // "a + ? = b" or "a - ? = b"
