@@ -136,7 +136,7 @@ public class Carousel : SceneMonoSingleton<Carousel>, IPointerDownHandler, IDrag
 		ets.Add("to_location", pack.DMOAnalyticsId);
 		DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", ets);
 
-		SoundManager.Instance.PlayEffect(3);
+		SoundManager.Instance.PlayEffect(Effects.Click2);
 		MenuController.Instance.ChangeScreenTo(MenuController.Screen.PackArea);
 	}
 

@@ -161,16 +161,11 @@ public class PlacementGameLayer : ContentLayer {
 	}
 
 	private Rect AreaOf(GameCarouselItem item, Vector2 center) {
-		SpriteFrame frame = SpriteCache.Instance.GetFrameByName(item.Image);
-		Vector2 size = frame == null ? new Vector2(100, 100) : new Vector2(frame.GetWidth(), frame.GetHeight());
-		return new Rect(center - size / 2, size);
+		return LayerGeometry.FrameArea(item.Image, center);
 	}
 
-	// The pointer in the layer's coordinates (origin bottom-left), as the other game layers compute it.
+	// The pointer in the layer's coordinates.
 	private Vector2 PointerPosition() {
-		RectTransform rect = GetComponent<RectTransform>();
-		Vector2 point;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, Input.mousePosition, Camera.main, out point);
-		return point + new Vector2(rect.pivot.x * rect.sizeDelta.x, rect.pivot.y * rect.sizeDelta.y);
+		return GetComponent<RectTransform>().ToLayer(Input.mousePosition);
 	}
 }

@@ -113,16 +113,10 @@ public class StickerGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, I
 	}
 
 	private Rect AreaOf(GameObject sticker) {
-		SpriteFrame frame = SpriteCache.Instance.GetFrameByName(sticker.name);
-		Vector2 size = frame == null ? new Vector2(100, 100) : new Vector2(frame.GetWidth(), frame.GetHeight());
-		return new Rect(sticker.GetComponent<RectTransform>().anchoredPosition - size / 2, size);
+		return LayerGeometry.FrameArea(sticker.name, sticker.GetComponent<RectTransform>().anchoredPosition);
 	}
 
-	// A screen point in the layer's coordinates (origin bottom-left), as the other game layers compute it.
 	private Vector2 ToLayer(Vector2 screenPoint) {
-		RectTransform rect = GetComponent<RectTransform>();
-		Vector2 point;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, screenPoint, Camera.main, out point);
-		return point + new Vector2(rect.pivot.x * rect.sizeDelta.x, rect.pivot.y * rect.sizeDelta.y);
+		return GetComponent<RectTransform>().ToLayer(screenPoint);
 	}
 }
