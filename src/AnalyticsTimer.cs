@@ -16,7 +16,7 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	}
 	
 	public void StopTimePack(){
-		double time = ((System.DateTime.Now - PackStartTime).TotalSeconds) * -1;
+		double time = ((System.DateTime.Now - PackStartTime).TotalSeconds);
 		string location = ChildManager.CurrentChild.CurrentPack.DMOAnalyticsId;
 		
 		Dictionary<string, object> Data = new Dictionary<string, object>();
@@ -31,7 +31,7 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	}
 	
 	public void StopTimeContent(){
-		double time = ((System.DateTime.Now - ContentStartTime).TotalSeconds) * -1;
+		double time = ((System.DateTime.Now - ContentStartTime).TotalSeconds);
 		string location = ChildManager.CurrentChild.CurrentContent.DMOAnalyticsId;
 		
 		Dictionary<string, object> Data = new Dictionary<string, object>();
@@ -46,7 +46,7 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	}
 	
 	public void StopTimeApp(){
-		double time = ((System.DateTime.Now - AppStartTime).TotalSeconds) * -1;
+		double time = ((System.DateTime.Now - AppStartTime).TotalSeconds);
 		string location = "app";
 		
 		Dictionary<string, object> Data = new Dictionary<string, object>();

@@ -191,6 +191,9 @@ public class PackManager : AppMonoSingleton<PackManager> {
 		Operation.OnSuccess = delegate(DownloadRequestOperation operation, object obj) {
 			Operation = null;
 			Debug.Log("Downloading successful");
+			if (InstallProgressDelegate != null) {
+				InstallProgressDelegate.Invoke(packName, 1);
+			}
 
 			Dictionary<string, object> func_params = new Dictionary<string, object>();
 			func_params.Add("context", "pack_manage");

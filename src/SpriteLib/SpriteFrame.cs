@@ -36,6 +36,7 @@ namespace SpriteLib
             Name = name;
             FrameBounds = new Bounds(x, y, w, h);
             Pivot = new SpriteLib.Point(px, py);
+            Offset = new SpriteLib.Point((0.5f - px) * w, (0.5f - py) * h);
         }
 
         public Frame()

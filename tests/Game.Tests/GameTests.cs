@@ -85,12 +85,12 @@ public class GameTests : TestDataFolder {
 		Directory.CreateDirectory(dir);
 		File.Copy(Path.Combine(AssetsServer.Default.GetPackPath(PackId), "stickers.png"), Path.Combine(dir, "sheet.png"));
 		File.WriteAllText(Path.Combine(dir, "sheet.plist"), "<plist version=\"1.0\"><dict><key>frames</key><dict>"
-			+ "<key>a.png</key><dict><key>frame</key><string>{{2,4},{20,10}}</string><key>offset</key><string>{0,0}</string><key>rotated</key><false/><key>sourceColorRect</key><string>{{0,0},{20,10}}</string><key>sourceSize</key><string>{20,10}</string></dict>"
+			+ "<key>a.png</key><dict><key>frame</key><string>{{2,4},{20,10}}</string><key>offset</key><string>{2,1}</string><key>rotated</key><false/><key>sourceColorRect</key><string>{{0,0},{20,10}}</string><key>sourceSize</key><string>{20,10}</string></dict>"
 			+ "<key>b.png</key><dict><key>frame</key><string>{{30,20},{12,30}}</string><key>offset</key><string>{0,0}</string><key>rotated</key><false/><key>sourceColorRect</key><string>{{0,0},{12,30}}</string><key>sourceSize</key><string>{12,30}</string></dict>"
 			+ "<key>c.png</key><dict><key>frame</key><string>{{40,2},{10,6}}</string><key>offset</key><string>{1,-2}</string><key>rotated</key><true/><key>sourceColorRect</key><string>{{0,0},{6,10}}</string><key>sourceSize</key><string>{8,14}</string></dict>"
 			+ "</dict><key>metadata</key><dict><key>textureFileName</key><string>sheet.png</string></dict></dict></plist>");
 		// tpsheet rows count y from the bottom of the 64x64 texture
-		File.WriteAllText(Path.Combine(dir, "other.tpsheet"), "# TexturePacker\n:format=40300\n:texture=sheet.png\n:size=64x64\n\na.png;2;50;20;10;0.5;0.5\nb.png;30;14;12;30;0.5;0.5\n");
+		File.WriteAllText(Path.Combine(dir, "other.tpsheet"), "# TexturePacker\n:format=40300\n:texture=sheet.png\n:size=64x64\n\na.png;2;50;20;10;0.4;0.4\nb.png;30;14;12;30;0.5;0.5\n");
 		var cache = SpriteCache.Instance;
 		cache.Load(Path.Combine(dir, "sheet.plist"));
 		cache.Load(Path.Combine(dir, "other.tpsheet"));
@@ -98,6 +98,8 @@ public class GameTests : TestDataFolder {
 		var tpsheet = new[] { "a.png", "b.png" }.Select(n => cache.Sheets["other.tpsheet"].GetSpriteByName(n).Sprite.textureRect).ToArray();
 		Assert.Equal(new Rect(2, 50, 20, 10), plist[0]);
 		Assert.Equal(plist, tpsheet);
+		var offsets = new[] { "sheet.plist", "other.tpsheet" }.Select(s => cache.Sheets[s].GetSpriteByName("a.png").Offset).ToArray();
+		Assert.All(offsets, o => Assert.Equal((2.0, 1.0), (System.Math.Round(o.X, 3), System.Math.Round(o.Y, 3))));
 		var rotated = cache.Sheets["sheet.plist"].GetSpriteByName("c.png");
 		Assert.True(rotated.IsRotated);
 		Assert.Equal((1f, -2f), (rotated.Offset.X, rotated.Offset.Y));

@@ -186,9 +186,9 @@ public class ServicesTests : TestDataFolder {
 
 		Run("pause");
 		Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/HelpPanel"));
-		Assert.Contains("[analytics] timing {location=app, elapsed_time=", log.ToString());
+		Assert.Matches(@"\[analytics\] timing \{location=app, elapsed_time=[1-9]", log.ToString()); // seconds since the start
 		Run("resume", "call Canvas/CatchingGameLayer/CommonUI CommonUIController.UIActionGenerated LeaveGame", "tick 30");
-		Assert.Contains("[analytics] timing {location=d_j_favourites_catching, elapsed_time=", log.ToString());
+		Assert.Matches(@"\[analytics\] timing \{location=d_j_favourites_catching, elapsed_time=[0-9]", log.ToString());
 		Assert.True(Shown("Menu/PackArea"));
 	}
 }

@@ -78,9 +78,12 @@ public class ShopTests : TestDataFolder {
 		Assert.False(Installed()); // bought outside the shop: installed on request
 
 		bool done = false;
+		float progress = 0;
 		PackManager.Instance.GetBundleCompletedDelegate = () => done = true;
+		PackManager.Instance.InstallProgressDelegate = (pack, p) => progress = p;
 		PackManager.Instance.InstallPack(PackId);
 		Assert.True(App.TickUntil(() => done));
+		Assert.Equal(1, progress); // the progress row ends Completed
 		Assert.True(Installed());
 		Assert.Contains(CoreData.Packs, p => p.packId == PackId);
 
