@@ -173,6 +173,7 @@ public class ContentLayer : MonoBehaviour
 		IsGameOver = false;
 		LevelSelected = 0;
 		Content content = ChildManager.CurrentChild.CurrentContent;
+		ChildManager.CurrentChild.LoadOwnedStickers();
 		Model = (GameModel)PackManager.Instance.GetParsedContent(content);
 		LastLevelNum = -1;
 		LevelNum = -1;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +9,7 @@ using SpriteLib;
 // The placement game: the level's items wait in the carousel (Game/Carousel, along ScrollClippingRect),
 // the targets stand at the level's target positions (Game/Targets). An item dragged onto its target is
 // placed there; any other drop sends it back to the carousel. Placing every correct item ends the game.
-public class PlacementGameLayer : ContentLayer {
+public class PlacementGameLayer : ContentLayer, IPointerDownHandler {
 	public GameObject CarouselItemPrefab;
 	public GameObject TargetPrefab;
 
@@ -16,6 +17,7 @@ public class PlacementGameLayer : ContentLayer {
 	private List<PlacementGameTarget> Targets = new List<PlacementGameTarget>();
 	private PlacementGameSource Dragged;
 	private int PlacedCount;
+	private Vector2 PressPosition;
 
 	public new PlacementGame Model { get { return (PlacementGame)base.Model; } }
 	private PlacementLevelModel CurrentLevel { get { return (PlacementLevelModel)base.CurrentLevel; } }
@@ -91,11 +93,15 @@ public class PlacementGameLayer : ContentLayer {
 		}
 	}
 
-	// Called by every carousel item a drag moves over; picks up the one under the pointer.
+	// Called by the carousel item a drag started on; picks it up when the press was on it.
 	public void BeginDrag(PlacementGameSource source) {
-		if (IsDragging || !source.gameObject.activeSelf || !AreaOf(source.Item, source.GetComponent<RectTransform>().anchoredPosition).Contains(PointerPosition())) {
+		if (IsDragging || !source.gameObject.activeSelf || !AreaOf(source.Item, source.GetComponent<RectTransform>().anchoredPosition).Contains(PressPosition)) {
 			return;
 		}
+		PickUp(source);
+	}
+
+	private void PickUp(PlacementGameSource source) {
 		Dragged = source;
 		source.gameObject.Hide();
 		PlacementItem.SetSprite(SpriteCache.Instance.GetFrameByName(source.Item.Image));
@@ -105,15 +111,14 @@ public class PlacementGameLayer : ContentLayer {
 
 	// Picks an item placed on the target up again.
 	public void BeginDrag(PlacementGameTarget target) {
-		if (IsDragging || target.Item == null || Model.CorrectPlacement || !AreaOf(target.Item, target.GetComponent<RectTransform>().anchoredPosition).Contains(PointerPosition())) {
+		if (IsDragging || target.Item == null || Model.CorrectPlacement || !AreaOf(target.Item, target.GetComponent<RectTransform>().anchoredPosition).Contains(PressPosition)) {
 			return;
 		}
 		var source = Sources.First(s => s.Item == target.Item);
 		target.Item = null;
 		target.GetComponent<Image>().sprite = null;
 		PlacedCount--;
-		source.gameObject.Show();
-		BeginDrag(source);
+		PickUp(source);
 	}
 
 	public void EndDrag(PlacementGameTarget target) {
@@ -162,6 +167,10 @@ public class PlacementGameLayer : ContentLayer {
 
 	private Rect AreaOf(GameCarouselItem item, Vector2 center) {
 		return LayerGeometry.FrameArea(item.Image, center);
+	}
+
+	public void OnPointerDown(PointerEventData eventData) {
+		PressPosition = GetComponent<RectTransform>().ToLayer(eventData.pressPosition);
 	}
 
 	// The pointer in the layer's coordinates.

@@ -81,13 +81,21 @@ namespace GameFlowTestsOfGames {
 			Assert.Equal(2, child.Stickers.Count);
 		}
 
-		[Fact]
-		public void WithEveryStickerOwnedGameOverShowsTheWellDonePanel() {
-			StarsOnly();
-			var layer = Open<CatchingGameLayer>("catchinggame", "GameCatching");
-			foreach (var sticker in child.CurrentContent.Stickers) {
+		// Stickers the child won in an earlier run: saved, and not in memory, as after a restart.
+		void WonBefore(params Sticker[] stickers) {
+			child.CurrentPack = PackManager.Instance.ParsePackWithName(PackId);
+			foreach (var sticker in stickers) {
 				child.AddStickersObject(sticker);
 			}
+			child.SaveOwnedStickers();
+			child.Stickers.Clear();
+		}
+
+		[Fact]
+		public void WithEveryStickerWonBeforeARestartGameOverShowsTheWellDonePanel() {
+			StarsOnly();
+			WonBefore(PackManager.Instance.ParsePackWithName(PackId).Content.First(c => c.Type == "catchinggame").Stickers.ToArray());
+			var layer = Open<CatchingGameLayer>("catchinggame", "GameCatching");
 			PlayLevel(layer, 0);
 			Assert.True(TickUntil(() => Shown("Canvas/CatchingGameLayer/CommonUI/WellDonePanel"), 30 * 20));
 			Assert.False(Shown("Canvas/CatchingGameLayer/CommonUI/WellDoneStickerPanel"));
@@ -95,8 +103,8 @@ namespace GameFlowTestsOfGames {
 		}
 
 		[Fact]
-		public void LevelPanelLocksTheLevelsBeyondTheChildsStickerCount() {
-			child.AddStickersObject(new Sticker { Image = "sticker_whack1.png", ContentTitle = "Whack a Mole", ContentType = "whackamole" });
+		public void LevelPanelLocksTheLevelsBeyondTheChildsSavedStickerCount() {
+			WonBefore(new Sticker { Image = "sticker_whack1.png", ContentTitle = "Whack a Mole", ContentType = "whackamole" });
 			Open<WhackGameLayer>("whackamole", "GameWhackAMole");
 			string panel = "Canvas/WhackGameLayer/CommonUI/ChooseLevelPanel/";
 			Assert.Equal(new[] { false, false, true }, new[] { 1, 2, 3 }.Select(i => Shown(panel + "Level" + i + "/Lock")));

@@ -214,10 +214,10 @@ public class GameTests : TestDataFolder {
 		Assert.Equal(0, Field<int>(layer, "SequenceNum"));
 	}
 
-	// Drags the carousel item up out of the carousel (picking it up) and onto the point.
+	// Drags the carousel item onto the point in 5 steps, as the host's drag does (the first one already off the item).
 	static void DragOnto(PlacementGameLayer layer, PlacementGameSource source, Vector2 point) {
 		var at = source.GetComponent<RectTransform>().anchoredPosition;
-		Drag(layer, at, at + new Vector2(0, 20), point);
+		Drag(layer, new[] { at }.Concat(Enumerable.Range(1, 5).Select(i => Vector2.Lerp(at, point, i / 5f))).ToArray());
 	}
 
 	[Fact]
