@@ -11,7 +11,7 @@ public static class Scenes {
 		{ "Splash", () => Add<SplashLayer>(Root("Loading")) },
 		{ "Menu", Menu },
 		{ "ParentsArea", ParentsArea },
-		{ "SettingsAndHelp", () => Help(Add<SettingsAndHelp>(Root("SettingsAndHelp")).Find("Help")) },
+		{ "SettingsAndHelp", () => Help(Settings(Add<SettingsAndHelp>(Root("SettingsAndHelp"))).Find("Help")) },
 		{ "GameCatching", Game<CatchingGameLayer> },
 		{ "GameWhackAMole", Game<WhackGameLayer> },
 		{ "GameRubOut", Game<RubOutGameLayer> },
@@ -66,6 +66,7 @@ public static class Scenes {
 		profiles.profileNameInputField.onValueChanged.AddListener(profiles.InputFieldValueChanged);
 		Add<Carousel>(menu.Find("PackMenu"));
 		Add<PackAreaLayerController>(menu.Find("PackArea"));
+		Switch(menu.Find("PackArea/Music"), SoundManager.Instance.IsBackgroundMusic(), profiles.ToggleBackgroundMusic);
 		// the pack area's scroll view fills the screen from its left edge, where its items' row starts
 		var scroll = (RectTransform)menu.Find("PackArea/Carousel/ScrollView");
 		scroll.sizeDelta = new Vector2(1136, 640);
@@ -87,7 +88,21 @@ public static class Scenes {
 		details.BuyView.gameObject.SetActive(false); // pop-ups, shown when needed
 		details.RateThisAppView.gameObject.SetActive(false);
 		Help(t.Find("Help"));
-		return t;
+		return Settings(t);
+	}
+
+	// The Settings page of the scene: its Music and VoiceOver switches, calling SoundManager when turned.
+	static Transform Settings(Transform scene) {
+		Switch(scene.Find("Settings/Music"), SoundManager.Instance.IsBackgroundMusic(), SoundManager.Instance.ToggleBackgroundMusic);
+		Switch(scene.Find("Settings/VoiceOver"), SoundManager.Instance.IsAudioCommentOn(), SoundManager.Instance.ToggleVoiceOver);
+		return scene;
+	}
+
+	// A toggle showing the saved value, as the scene's saved state would; the listener comes after, so building it calls nothing.
+	static void Switch(Transform t, bool saved, UnityEngine.Events.UnityAction<bool> turned) {
+		var toggle = t.GetComponent<Toggle>();
+		toggle.isOn = saved;
+		toggle.onValueChanged.AddListener(turned);
 	}
 
 	// The help page: the tabs HelpController enumerates, the first one its default toggle; its exit prompt hidden.

@@ -130,21 +130,32 @@ public class ServicesTests : TestDataFolder {
 		Assert.False(DeepLinkManager.Instance.IsDeeplinkValid);
 	}
 
+	static bool IsOn(string path) {
+		return App.Find(path).GetComponent<UnityEngine.UI.Toggle>().isOn;
+	}
+
 	[Fact]
-	public void TheMusicAndVoiceOverSwitchesAreKeptAcrossARestart() {
-		Start();
+	public void TheSettingsSwitchesAreKeptAcrossARestartAndThePackAreaToggleTurnsTheMusicOn() {
+		StartWithAnn();
 		Assert.True(Music().isPlaying);
-		Run("call SoundManager SoundManager.ToggleBackgroundMusic false", "call SoundManager SoundManager.ToggleVoiceOver false");
+		Run("call Menu/Profiles Profiles.OpenKFTUSettings", "tick 5",
+			"call SettingsAndHelp/Settings/Music Toggle.isOn false", "call SettingsAndHelp/Settings/VoiceOver Toggle.isOn false");
 		Assert.False(Music().isPlaying);
 
 		Start();
 		Assert.False(Music().isPlaying);
 		Assert.False(SoundManager.Instance.IsAudioCommentOn());
-		Run("call SoundManager SoundManager.ToggleBackgroundMusic true", "call SoundManager SoundManager.ToggleVoiceOver true");
+		Run("call Menu/Profiles Profiles.OpenKFTUSettings", "tick 5");
+		Assert.False(IsOn("SettingsAndHelp/Settings/Music"));
+		Assert.False(IsOn("SettingsAndHelp/Settings/VoiceOver"));
+		Run("key escape", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0", "tick 30", "tap 568 320", "tick 45"); // Ann's pack area
+		Assert.False(IsOn("Menu/PackArea/Music"));
+		Run("call Menu/PackArea/Music Toggle.isOn true");
+		Assert.True(Music().isPlaying);
 
 		Start();
+		Assert.Equal(1, PlayerPrefs.GetInt("BackgroundMusic"));
 		Assert.True(Music().isPlaying);
-		Assert.True(SoundManager.Instance.IsAudioCommentOn());
 	}
 
 	[Fact]
