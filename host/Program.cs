@@ -59,7 +59,11 @@ public static class App {
 		EngineHost.SceneBuilder = Scenes.Build;
 		Scenes.CreateAppObjects();
 		if (link != null) {
-			Link(link);
+			try {
+				Link(link);
+			} catch (Exception e) {
+				Debug.LogException(e); // as Unity logs an exception thrown by the platform's callback and goes on
+			}
 		}
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Configuration.SplashSceneName);
 		EngineHost.SendApplicationPause(false);

@@ -103,6 +103,7 @@ public class DeepLinkManager : AppMonoSingleton<DeepLinkManager>
 					break;
 				case "store": 
 				case "mainmenu": 
+				default:
 					Profiles.Instance.ChangeState(Profiles.State.SelectProfile, true);
 
 					break;
@@ -114,8 +115,12 @@ public class DeepLinkManager : AppMonoSingleton<DeepLinkManager>
 			if (current == -1  || ChildManager.Instance.GetChild (current) == null) {
 				Profiles.Instance.ChangeState (Profiles.State.SelectProfile, true);
 			} else if (!handlePackSelection (segments [1])) {
+				ChildManager.CurrentChild = ChildManager.Instance.GetChild (current);
 				MenuController.Instance.ChangeScreenTo (MenuController.Screen.PackMenu);
+				Profiles.Instance.ChangeState (Profiles.State.SelectPack, false);
 			}
+		} else if (segments.Length == 2) {
+			Profiles.Instance.ChangeState(Profiles.State.SelectProfile, true);
 		}
 	}
 

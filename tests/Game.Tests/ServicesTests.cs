@@ -94,7 +94,7 @@ public class ServicesTests : TestDataFolder {
 	}
 
 	[Fact]
-	public void SingleSegmentLinksOpenTheStoreOrTheLastChildsPackMenu() {
+	public void ViewLinksOpenTheStoreOrTheLastChildsPackMenuAndUnknownViewsTheProfileScreen() {
 		Start(Link + "store");
 		Assert.Equal("ParentsArea", SceneManager.GetActiveScene().name);
 
@@ -103,10 +103,15 @@ public class ServicesTests : TestDataFolder {
 		Assert.Equal("Ann", ChildManager.CurrentChild.Name);
 		Assert.True(Shown("Menu/PackMenu/Content/Disney.Calbevo.Packs.DJFavourites"));
 		Assert.False(DeepLinkManager.Instance.IsDeeplinkValid);
+
+		foreach (var view in new[] { "nosuchview", "foo/bar" }) {
+			Start(Link + view);
+			Assert.True(Shown("Menu/Profiles/Center/Profile0/Name")); // the profile slots, as mainmenu shows them
+		}
 	}
 
 	[Fact]
-	public void PackageLinksOpenAnInstalledPacksAreaOrTheShopForAnother() {
+	public void PackageLinksOpenAnInstalledPacksAreaOrTheShopForAnotherOrThePackMenuForAnUnknownOne() {
 		StartWithAnn();
 		Start(Link + "packages/Disney.Calbevo.Packs.DJFavourites");
 		Assert.Equal("Disney.Calbevo.Packs.DJFavourites", ChildManager.CurrentChild.CurrentPack.packId);
@@ -116,12 +121,19 @@ public class ServicesTests : TestDataFolder {
 		Start(Link + "packages/Disney.Calbevo.Packs.MickeyFriends");
 		Assert.Equal("ParentsArea", SceneManager.GetActiveScene().name);
 		Assert.Equal("Disney.Calbevo.Packs.MickeyFriends", ParentsAreaLayer.PackToBuy.packId);
+
+		Start(Link + "packages/No.Such.Pack");
+		Assert.Equal("Ann", ChildManager.CurrentChild.Name);
+		Assert.True(Shown("Menu/PackMenu/Content/Disney.Calbevo.Packs.DJFavourites"));
+		Run("tap 568 320", "tick 45");
+		Assert.True(Shown("Menu/PackArea"));
 	}
 
 	[Theory]
 	[InlineData("http://view/store")]
 	[InlineData("disneyjuniorplay://open/store")]
 	[InlineData("disneyjuniorplay://view/packages/a/b")]
+	[InlineData("not a url")]
 	public void OtherLinksAreIgnoredAndTheAppStartsAsUsual(string link) {
 		Start(link);
 		Assert.Equal("Menu", SceneManager.GetActiveScene().name);
