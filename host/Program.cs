@@ -5,11 +5,11 @@
 //   key <KeyCode>             the key is down for one frame (`key escape`: Android's back button)
 //   tap X Y                   pointer down and up at the screen position
 //   drag X1 Y1 X2 Y2 [STEPS]  pointer down at 1, moved to 2 in STEPS frames (default 5), up at 2
-//   call PATH TYPE.METHOD [ARGS]  a button's on-click: the method of the component TYPE of the active
+//   call PATH TYPE.METHOD [ARGS]  a button's on-click: a public method of the component TYPE of the active
 //                             object PATH (names from the root, `/` between), arguments converted to the
 //                             parameters (int, float, bool, string, enum; "quotes" keep spaces); an IEnumerator
 //                             is started as a coroutine on the component. TYPE.EVENT [ARG] invokes the listeners
-//                             of an event or delegate member (Button.onClick, Toggle.onValueChanged true, Clicker.OnClick);
+//                             of a public event or delegate member (Button.onClick, Toggle.onValueChanged true, Clicker.OnClick);
 //                             TYPE.PROPERTY VALUE sets a property as the user does (InputField.text "Ann": typing)
 //   link URL                  the platform hands DeepLinkManager a deep link (also `--link URL` at start)
 //   pause / resume            OnApplicationPause(true / false) to every behaviour
@@ -53,6 +53,7 @@ public static class App {
 		if (port >= 0) {
 			Server.Start(); // CONTENT_SERVER_PORT=-1: the server is down (no internet)
 		}
+		Application.internetReachability = port >= 0 ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		Environment.SetEnvironmentVariable("AMPS_SERVER_URL", Server.BaseUrl);
 		Screen.width = 1136;
 		Screen.height = 640;
@@ -205,10 +206,11 @@ public static class App {
 			?? throw new ArgumentException("no component " + type + " on " + path);
 		var name = typeAndMethod.Substring(dot + 1);
 		object target = c;
-		var flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+		var flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public; // what a button reaches: public members
 		var property = c.GetType().GetProperty(name, flags);
-		var field = c.GetType().GetField(name, flags);
-		if (property != null && property.CanWrite && args.Length == 1) {
+		var field = c.GetType().GetField(name, flags)
+			?? (c.GetType().GetEvent(name, flags) != null ? c.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) : null); // a public event's delegate
+		if (property != null && property.GetSetMethod() != null && args.Length == 1) {
 			property.SetValue(c, Value(property.PropertyType, args[0]));
 			return;
 		}

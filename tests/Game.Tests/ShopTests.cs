@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -64,9 +65,25 @@ public class ShopTests : TestDataFolder {
 
 		string message = SmartLocalization.LanguageManager.Instance.GetTextValue("T_shopViewFailedToMakePurchaseMessage");
 		Assert.Equal(message, TextOf("Canvas/ParentsArea/Details/BuyView/Buying/DownloadLabel"));
+		Run("call PackManager PackManager.AddPackToPurchasedPackList " + PackId); // not public: no button reaches it
 		Assert.False(Purchased());
 		Assert.False(Installed());
 		Assert.DoesNotContain(CoreData.Packs, p => p.packId == PackId);
+	}
+
+	[Fact]
+	public void OfflineTheBuyButtonAsksForAnInternetConnection() {
+		Run("tick 30", "call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
+			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 1",
+			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0"); // Ann plays: a pack link finds her
+		Environment.SetEnvironmentVariable("CONTENT_SERVER_PORT", "-1");
+		App.Start("disneyjuniorplay://view/packages/" + PackId); // the details page of the pack to buy
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "ParentsArea"));
+		Run("tick 5");
+		Answer(0);
+		Run("call Canvas/ParentsArea/Details ParentsPackDetailsLayer.BuyPressed", "tick 5");
+		Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("T_NoInternetConnectionWarning"), TextOf("Canvas/ParentsArea/MessagePrompt/Message"));
+		Assert.Contains("Title \"Mickey and Friends\"", App.Show());
 	}
 
 	[Fact]

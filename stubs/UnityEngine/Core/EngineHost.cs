@@ -55,7 +55,7 @@ public static class EngineHost {
 		all.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 		pendingScene = null; activeScene = "";
 		Time.time = Time.deltaTime = 0; Time.frameCount = 0;
-		Input.Reset(); pointer = null;
+		Input.Reset(); pointer = null; Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 	public static void SendApplicationPause(bool paused) => SendAll("OnApplicationPause", paused);
 	public static void SendApplicationQuit() => SendAll("OnApplicationQuit");

@@ -53,7 +53,7 @@ public static class Application {
 		Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "DisneyJuniorPlay")));
 	public static string temporaryCachePath => Dir(Path.GetFullPath(Env("GAME_CACHE_PATH") ?? Path.Combine(persistentDataPath, "..", "DisneyJuniorPlayCache")));
 	public static string loadedLevelName => EngineHost.activeScene;
-	public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+	public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork; // the host sets it
 	public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 	public static void Quit() => Debug.Log("Application.Quit");
 }
