@@ -172,6 +172,9 @@ public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 			byte[] bytes = Www.bytes;
 			Debug.Log("Downloaded bytes: " + bytes.Length);
 			File.WriteAllBytes(TargetFilePath, bytes);
+			// the catalog version the pack is installed with, beside the info assets' versions
+			string versionPath = Path.Combine(Configuration.GetPacksDirectory(), "Info", fileCode + "_assetVersion");
+			File.WriteAllText(versionPath, AmpsAssetManager.Catalog.Find(asset => asset.assetName == fileCode).assetVersion);
 
 			if (OnSuccess != null)
 				OnSuccess(this, null);

@@ -38,6 +38,7 @@ public class UnityAmpsAssetsServer : AssetsServer {
 		if (AmpsAssetManager.Catalog == null) {
 			yield return context.StartCoroutine(AmpsAssetManager.DownloadCatalogCoroutine());
 		}
+		SetPacksWithNewVersion();
 		
 		if (!PacksAndBundlesDownloaded () || PacksAndBundlesNewVersion()) {
 			if(reportProgressCallback != null){
@@ -88,6 +89,19 @@ public class UnityAmpsAssetsServer : AssetsServer {
 			}
 		}
 		return false;
+	}
+	
+	// An installed pack has an update when the catalog's version is newer than the one it was installed with.
+	void SetPacksWithNewVersion()
+	{
+		if (AmpsAssetManager.Catalog == null) {
+			return;
+		}
+		foreach (var pack in CoreData.Packs) {
+			var versionPath = Path.Combine(Path.Combine(Configuration.GetPacksDirectory(), "Info"), GetFileCodeForPack(pack.packId) + "_assetVersion");
+			var catalogAsset = AmpsAssetManager.Catalog.FirstOrDefault(asset => asset.assetName == GetFileCodeForPack(pack.packId));
+			pack.hasUpdate = catalogAsset != null && File.Exists(versionPath) && GameJsonUtils.CompareVersions(catalogAsset.assetVersion, File.ReadAllText(versionPath)) > 0;
+		}
 	}
 	
 	void LoadPacksAndBundles(List<PackShopItem> packList, List<Bundle> bundlesList, List<HomeMessage> homeMessagesList) {

@@ -115,6 +115,31 @@ public class ShopTests : TestDataFolder {
 	}
 
 	[Fact]
+	public void AnInstalledPackNewerOnTheServerShowsUpdateAndUpdateInstallsIt() {
+		string version = Path.Combine(AppContext.BaseDirectory, "content", "DJFavourites_en_1136x640", "version");
+		File.WriteAllText(version, "2"); // the served default pack gets a higher version
+		try {
+			App.Start();
+			Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+			OpenShop();
+			Assert.Contains("Text \"Update\"", App.Show()); // My Packs
+			Run("call Canvas/ParentsArea/Shop/MyPacks ParentsMyPackCarousel.ClickListener 0", "tick 5");
+			Assert.True(Shown("Canvas/ParentsArea/Details/Buttons/UpdateButton"));
+			Run("call Canvas/ParentsArea/Details ParentsPackDetailsLayer.BuyPressed");
+			Assert.True(App.TickUntil(() => Shown("Canvas/ParentsArea/Details/BuyView/BuyingSuccessfulVariant") || Shown("Canvas/ParentsArea/Details/BuyView/BuyingSuccessful")));
+			Run("call Canvas/ParentsArea ParentsAreaLayer.OnBackPressed", "call Canvas/ParentsArea/Shop/MyPacks ParentsMyPackCarousel.ClickListener 0", "tick 5");
+			Assert.True(Shown("Canvas/ParentsArea/Details/Buttons/InstalledButton"));
+
+			App.Start(); // the same versions: no update
+			Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+			OpenShop();
+			Assert.DoesNotContain("Text \"Update\"", App.Show());
+		} finally {
+			File.Delete(version);
+		}
+	}
+
+	[Fact]
 	public void ADownloadFailingWhileTheServerIsDownCallsOnFailAndARetryInstallsOnceItIsBack() {
 		App.Server.Stop();
 		PackManager.Instance.InstallPack(PackId);
