@@ -6,9 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using Disney.DMOAnalytics;
 
-// The pack menu: one Package per installed pack in a row under Content, the centred one
-// selected; drag or tap a side package to scroll, tap the centred one to open its pack area.
-// Back and escape are the Profiles screen's (SelectPackageBack), which stays behind the menu.
 public class Carousel : SceneMonoSingleton<Carousel>, IPointerDownHandler, IDragHandler, IEndDragHandler, IPointerClickHandler
 {
 	public GameObject PackagePrefab;

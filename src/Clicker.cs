@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using System;
 
-// Calls OnClick when the object is tapped.
 public class Clicker : MonoBehaviour, IPointerClickHandler
 {
 	public Action OnClick;

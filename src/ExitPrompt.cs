@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Asks before leaving the app: with an empty URL to quit it, else to open the URL in the browser.
 public class ExitPrompt : MonoBehaviour
 {
 	private string url = string.Empty;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-// Reading the cocos2d-style values of the game content files: points "{x, y}", rects "{{x, y}, {w, h}}".
 public static class GameJsonUtils {
 	// Content positions are cocos2d points of a 568x320 screen; the game screen is 1136x640.
 	public static float ScaleFactor {

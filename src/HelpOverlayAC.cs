@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-// The help overlay of a game's help panel: shows the gesture the game needs, a tap (pulsing) for
-// whack-a-mole, else a swipe along the game's axis, repeated while the panel is open.
 public class HelpOverlayAC : MonoBehaviour
 {
 	private const float Period = 1.5f;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using SpriteLib;
 
-// Positions on a game layer (origin bottom-left), shared by the placement game and the sticker book.
 public static class LayerGeometry {
 	// A screen point in the layer's coordinates, as the other game layers compute it.
 	public static Vector2 ToLayer(this RectTransform rect, Vector2 screenPoint) {

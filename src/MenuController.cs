@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-// The Menu scene: the profile screen (Profiles), the pack menu (Carousel, with Profiles kept behind it
-// for its sun and back button) and the pack area (PackAreaLayerController).
 public class MenuController : SceneMonoSingleton<MenuController>
 {
 	public enum Screen

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 
-// A modal message with one (middle) or two (left, right) buttons; Show runs until a button is pressed.
 public class MessagePrompt : MonoBehaviour
 {
 	public enum Buttons

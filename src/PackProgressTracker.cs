@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Linq;
 
-// One pack's row in the buy view: its title, a download bar (Progress image, filled 0..1),
-// a Completed mark, and on failure a Failed mark with a Retry button.
 public class PackProgressTracker : MonoBehaviour {
 	public string PackId { get; private set; }
 

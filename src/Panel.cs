@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-// A page of the UI; tells its listeners when it is activated.
 public class Panel : MonoBehaviour
 {
 	public event Action OnPanelActivated;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A popup panel of the game UI (choose level, help, leave game, well done): hidden until shown.
 public class PanelAnimatorController : MonoBehaviour
 {
 	private bool isShown;

@@ -6,9 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SpriteLib;
 
-// The placement game: the level's items wait in the carousel (Game/Carousel, along ScrollClippingRect),
-// the targets stand at the level's target positions (Game/Targets). An item dragged onto its target is
-// placed there; any other drop sends it back to the carousel. Placing every correct item ends the game.
 public class PlacementGameLayer : ContentLayer, IPointerDownHandler {
 	public GameObject CarouselItemPrefab;
 	public GameObject TargetPrefab;

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.IO;
 
-// One profile slot under Profiles/Center (slot n = ChildManager child n): the child's name and
-// avatar with its delete button, or the "add" sign on an empty slot. Hidden until inflated.
 public class ProfileEntry : MonoBehaviour
 {
 	private const float Duration = 0.3f;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// "More Disney": the publisher's other apps in the store.
 public static class ReferralStoreManager {
 	const string StoreUrl = "https://play.google.com/store/apps/developer?id=Disney";
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A cover of a rub-out level and the animated item under it.
 public class RubOutGameItem {
 	public string CoverSprite;
 	public Vector2 CoverSpritePos;

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// A behaviour with one live instance in the scene: Instance is the one that woke last,
-// else one found in the scene, else a new object made for it.
 public class SceneMonoSingleton<T> : MonoBehaviour where T : MonoBehaviour {
 	protected static T instance;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-// The shop's bundles with their app-store products and prices.
 public class ShopManager : SceneMonoSingleton<ShopManager> {
 	public bool fromPack; // the parents' area was opened from a pack
 

@@ -1,4 +1,3 @@
-// Sounds of the game shell, as ids of the Sounds list that SoundManager.PlaySound plays.
 public enum SoundEffectType {
 	UI_Interface1 = Sounds.Game_Again,              // continue / play again
 	UI_Interface2 = Sounds.Game_Quit,               // leave the game

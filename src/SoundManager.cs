@@ -26,7 +26,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
         CreateSoundsForCurrentLanguage(); 
         CreateBackgroundMusicComponent();
         CreateEffects();
-        if (IsBackgroundMusic()) PlayBackgroundMusic(); // the music switch, read back at start
+        if (IsBackgroundMusic()) PlayBackgroundMusic();
     }
     
     private void CreateSoundsForCurrentLanguage()

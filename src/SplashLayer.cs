@@ -7,20 +7,14 @@ using System.Collections.Generic;
 using Disney.DMOAnalytics;
 using SmartLocalization;
 
-// The Splash scene (root "Loading"): loads the installed packs, the shop data and the help copy,
-// installs the default pack on the first run, showing the progress, then opens NextScene.
-// Without the server it goes on with what is installed; with nothing installed it asks to retry or quit.
 public class SplashLayer : MonoBehaviour
 {
 	public static string NextScene = "Menu";
 
 	private const string DefaultPackId = "Disney.Calbevo.Packs.DJFavourites";
-	private const float InstallTimeout = 20f;
 
 	private bool installDone;
 	private bool installFailed;
-	private float installProgress;
-	private float installProgressTime;
 
 	void Start()
 	{
@@ -78,13 +72,11 @@ public class SplashLayer : MonoBehaviour
 		{
 			installDone = false;
 			installFailed = false;
-			installProgress = 0;
-			installProgressTime = Time.time;
 			PackManager.OnFailDownloadingBundle += onFail;
 			packManager.InstallProgressDelegate = OnInstallProgress;
 			Coroutine install = StartCoroutine(Install());
 
-			while (!installDone && !installFailed && Time.time - installProgressTime < InstallTimeout)
+			while (!installDone && !installFailed)
 			{
 				yield return null;
 			}
@@ -116,11 +108,6 @@ public class SplashLayer : MonoBehaviour
 
 	private void OnInstallProgress(string packId, float progress)
 	{
-		if (progress != installProgress)
-		{
-			installProgress = progress;
-			installProgressTime = Time.time;
-		}
 		ShowProgress(0.5f + progress / 2);
 	}
 

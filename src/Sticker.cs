@@ -1,4 +1,3 @@
-// A sticker of a content item: equal stickers are one sticker (they are kept in HashSets).
 public class Sticker {
 	public string Image;
 	public string ContentTitle;

@@ -6,10 +6,6 @@ using System.Globalization;
 using System.Linq;
 using SpriteLib;
 
-// The sticker book of a pack: the child's stickers of the pack (from stickers.plist) wait in a tray
-// along the bottom, placed ones stand where they were left. Dragging a sticker onto the board places
-// it there (a drop off the board sends it back to the tray); Tick saves the placements as
-// "image;x;y" strings with Child.SavePlacedStickers.
 public class StickerGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, IEndDragHandler {
 	public GameObject StickerPrefab;
 

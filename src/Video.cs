@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-// A video content item: only the file to play (PackManager.GetGameContent reads it).
 public class Video : GameModel {
 	public string VideoSrc;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-// The "well done" badge of a game: pops in from nothing to its full size.
 public class WellDoneAnimatorController : MonoBehaviour
 {
 	private const float Duration = 0.5f;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using SpriteLib;
 
-// An animated game item of a content.json: name, position, hit area and its named animations
-// ("idle", "in", "collect", ...), each a run of "<frameName>_<n>.png" frames of the level's sprite sheets.
 public class XAnimation {
 	public string Name;
 	public Vector2 Position;
@@ -15,14 +13,12 @@ public class XAnimation {
 		Name = json.Get("name");
 		Position = GameJsonUtils.ParseVector2(json.Get("position"));
 		HitArea = ParseScaledRect(json.Get("hitArea"));
-		foreach (var anim in json.Get<Dictionary<string, object>[]>("animations") ?? new Dictionary<string, object>[0]) {
+		foreach (var anim in json.Get<Dictionary<string, object>[]>("animations")) {
 			var unit = new AnimationUnit();
 			unit.AnimationName = anim.Get("name");
 			unit.FrameName = anim.Get("frameName");
 			unit.Sound = anim.Get("sound");
-			// "frames": a frame count (frames 1..n) or "{first,last}"
-			string frames = anim.Get("frames") ?? "1";
-			unit.Frames = frames.Contains("{") ? GameJsonUtils.ParseVectorNoScaling(frames) : new Vector2(1, int.Parse(frames));
+			unit.Frames = new Vector2(1, anim.Get<int>("frames")); // frames 1..n
 			Animations[unit.AnimationName] = unit;
 		}
 	}

@@ -2,7 +2,6 @@ using System.Text.RegularExpressions;
 
 namespace SpriteLib
 {
-    // A frame rectangle of a sprite sheet, "{{x,y},{w,h}}" in the sheet's (top-left) coordinates.
     public class Bounds
     {
         public Bounds(int x, int y, int w, int h)

@@ -4,9 +4,6 @@ using System.IO;
 
 namespace SpriteLib
 {
-    // Reads a TexturePacker .tpsheet (Unity format): "# comment" and ":key=value" lines, then one
-    // "name;x;y;w;h;pivotX;pivotY[;borders]" line per frame, x/y from the texture's bottom-left.
-    // The texture is ":texture=" beside the sheet (default: the sheet's name with .png).
     public class TpsheetImporter : SpriteSheetImporter
     {
         public override SpriteSheet ReadSheet(string fileName)

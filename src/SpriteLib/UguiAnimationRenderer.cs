@@ -5,9 +5,6 @@ using UnityEngine.UI;
 
 namespace SpriteLib
 {
-    // Plays named frame animations on the Image of its object, one frame each MillisBetweenFrames
-    // (seconds) of the animation. A clip played with a done action plays once, stays on its last
-    // frame and calls the action; a clip played without one loops.
     public class UguiAnimationRenderer : MonoBehaviour
     {
         Dictionary<string, AnimationDefinition> animations = new Dictionary<string, AnimationDefinition>();

@@ -4,7 +4,6 @@
 //   GET /amps/api/assets/<fileName>      the asset's bytes (folders are zipped on request and cached)
 // A folder's asset version is the text of its top-level `version` file (not zipped), else "1".
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -16,18 +15,15 @@ using System.Text.Json;
 using System.Threading;
 
 public class ContentServer {
-	readonly string contentDir;
+	readonly string contentDir = Path.Combine(AppContext.BaseDirectory, "content");
 	readonly string cacheDir = Path.Combine(Path.GetTempPath(), "amps-standin-" + Guid.NewGuid().ToString("N"));
 	readonly object zipLock = new object();
 	HttpListener listener;
 
 	public int Port { get; private set; }
 	public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/amps/api/"; } }
-	// Paths of the requests answered (catalog and downloads), in order.
-	public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
 
-	public ContentServer(int port = 0, string contentDir = null) {
-		this.contentDir = contentDir ?? Path.Combine(AppContext.BaseDirectory, "content");
+	public ContentServer(int port = 0) {
 		if (port == 0) {
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -66,7 +62,6 @@ public class ContentServer {
 
 	void Answer(HttpListenerContext ctx) {
 		var path = ctx.Request.Url.AbsolutePath;
-		Requests.Enqueue(path);
 		byte[] body = null;
 		string type = "application/octet-stream";
 		try {

@@ -33,13 +33,10 @@ namespace SmartLocalization {
 			}
 		}
 
-		// Localization/<code>.txt beside the program, else src/Localization/<code>.txt above it (runs from the source tree)
+		// Localization/<code>.txt beside the program
 		static string FindFile(string code) {
-			string name = Path.Combine("Localization", code + ".txt");
-			if (File.Exists(Path.Combine(AppContext.BaseDirectory, name))) return Path.Combine(AppContext.BaseDirectory, name);
-			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-				if (File.Exists(Path.Combine(dir.FullName, "src", name))) return Path.Combine(dir.FullName, "src", name);
-			return null;
+			string path = Path.Combine(AppContext.BaseDirectory, "Localization", code + ".txt");
+			return File.Exists(path) ? path : null;
 		}
 
 		// the text of the key in the current language; an unknown key gives the key itself

@@ -16,8 +16,6 @@ public class SKProduct {
 	// the products of the store file with these ids (ids the store does not sell are left out)
 	public static List<SKProduct> Find(IEnumerable<string> ids) {
 		string path = Path.Combine(AppContext.BaseDirectory, "products.json");
-		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); !File.Exists(path) && dir != null; dir = dir.Parent)
-			path = Path.Combine(dir.FullName, "stubs", "Store", "products.json");
 		var all = JsonSerializer.Deserialize<List<SKProduct>>(File.ReadAllText(path));
 		return all.Where(p => ids.Contains(p.productIdentifier)).ToList();
 	}

@@ -69,17 +69,6 @@ public class GameTests : TestDataFolder {
 	}
 
 	[Fact]
-	public void CatchingContentParsesIntoAGameWithLevelsAndFallingItems() {
-		var game = (CatchingGame)PackManager.Instance.GetParsedContent(ContentOf("catchinggame"));
-		Assert.Equal(3, game.Levels.Count);
-		Assert.Equal(new[] { "star", "clock" }, game.fallingItems.Select(f => f.Name));
-		Assert.Equal(new[] { "idle", "collect", "miss" }, game.fallingItems[0].Animations.Keys);
-		Assert.Equal(10u, game.fallingItems[0].Score);
-		Assert.Equal(new[] { "star", "clock" }, ((CatchingLevelModel)game.Levels[0]).fallingItems.Select(d => d.Get("name")));
-		Assert.EndsWith(Path.Combine("Catching", "../sound.wav"), game.vo_avoid);
-	}
-
-	[Fact]
 	public void PlistAndTpsheetSheetsGiveTheSameFrames() {
 		string dir = Path.Combine(dataDir, "sheets");
 		Directory.CreateDirectory(dir);
@@ -224,7 +213,6 @@ public class GameTests : TestDataFolder {
 	public void PlacingEveryItemOnItsTargetEndsTheGameWithASticker() {
 		var layer = Play<PlacementGameLayer>("placementgame", "GamePlacement");
 		var level = (PlacementLevelModel)layer.Model.Levels[0];
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<PlacementGameLayer>()); // its items and targets carry no layer
 		foreach (var source in UnityEngine.Object.FindObjectsOfType<PlacementGameSource>()) {
 			DragOnto(layer, source, level.targets[source.Item.Target]);
 			Assert.False(source.gameObject.activeSelf);

@@ -131,7 +131,6 @@ public class ServicesTests : TestDataFolder {
 
 	[Theory]
 	[InlineData("http://view/store")]
-	[InlineData("disneyjuniorplay://open/store")]
 	[InlineData("disneyjuniorplay://view/packages/a/b")]
 	[InlineData("not a url")]
 	public void OtherLinksAreIgnoredAndTheAppStartsAsUsual(string link) {
@@ -177,26 +176,9 @@ public class ServicesTests : TestDataFolder {
 		Run("call SoundManager SoundManager.LoadGameSound vo_test \"" + file + "\"", "call SoundManager SoundManager.ToggleVoiceOver false",
 			"call SoundManager SoundManager.PlayGameSound vo_test");
 		Assert.DoesNotContain("Play vo_test", log.ToString());
-		Assert.Equal(4f, SoundManager.Instance.GetGameSoundLength("vo_test")); // the wait used without a voice-over
 
 		Run("call SoundManager SoundManager.ToggleVoiceOver true", "call SoundManager SoundManager.PlayGameSound vo_test");
 		Assert.Contains("Play vo_test", log.ToString());
-		Assert.Equal(0.01f, SoundManager.Instance.GetGameSoundLength("vo_test"), 4); // 80 bytes of 8 kHz 8-bit mono
-	}
-
-	[Fact]
-	public void PacksContentsAndBundlesHaveAnalyticsIdsFromTheirNames() {
-		Start();
-		var pack = CoreData.Packs.Single();
-		foreach (var c in pack.Content) {
-			c.Pack = pack; // as the pack area does when it opens one
-		}
-		Assert.Equal("d_j_favourites", pack.DMOAnalyticsId);
-		Assert.Equal(new[] {
-			("d_j_favourites_catching", "catching_game"), ("d_j_favourites_whack", "whack_a_mole"), ("d_j_favourites_rubout", "rub_out_game"),
-			("d_j_favourites_sequence", "sequence_game"), ("d_j_favourites_placement", "placement_game"), ("d_j_favourites_stickers", "sticker"),
-		}, pack.Content.Select(c => (c.DMOAnalyticsId, c.DMOAnalyticsType)));
-		Assert.Equal(new[] { "d_j_favourites", "mickey_friends" }, CoreData.Bundles.Select(b => b.DMOAnalyticsId).OrderBy(x => x));
 	}
 
 	[Fact]

@@ -69,7 +69,7 @@ public static class EngineHost {
 	static PointerEventData pointer;
 	static bool dragging;
 	public static void PointerDown(Vector2 screenPos) {
-		pointer = new PointerEventData { position = screenPos, pressPosition = screenPos, pointerId = 0 }; dragging = false;
+		pointer = new PointerEventData { position = screenPos, pressPosition = screenPos }; dragging = false;
 		Input.pressed = true; Input.mousePosition = screenPos;
 		Send<IPointerDownHandler>(pointer.pressPosition, h => h.OnPointerDown(pointer));
 	}

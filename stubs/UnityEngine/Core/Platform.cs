@@ -100,9 +100,7 @@ public static class RectTransformUtility {
 	}
 }
 
-public class TextAsset : Object {
-	public byte[] bytes { get; } = new byte[0];
-}
+public class TextAsset : Object { }
 
 public static class Resources {
 	// no asset bundle here: a blank clip named after the path (the callers load sound effects)

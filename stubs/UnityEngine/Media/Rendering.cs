@@ -1,5 +1,5 @@
 // Stand-in for Unity's rendering and animation components (UnityEngine): Material (textures by property name),
-// Renderer/MeshRenderer/SpriteRenderer, Animator (keeps its parameters) and Animation. Nothing is drawn.
+// Renderer/MeshRenderer/SpriteRenderer, Animator (plays nothing) and Animation. Nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -19,10 +19,7 @@ public class SpriteRenderer : Renderer {
 }
 
 public sealed class Animator : Behaviour {
-	sealed class Params : Dictionary<string, bool> { internal object owner; }
-	Params bools; // a copy made by Instantiate starts with its own parameters
-	Params Bools => bools != null && ReferenceEquals(bools.owner, this) ? bools : bools = new Params { owner = this };
-	public void SetBool(string name, bool value) => Bools[name] = value;
+	public void SetBool(string name, bool value) { } // no animations are played
 }
 
 public sealed class Animation : Behaviour {

@@ -13,7 +13,6 @@ public class PointerEventData : BaseEventData {
 	public Vector2 position { get; set; }
 	public Vector2 pressPosition { get; set; }
 	public Vector2 delta { get; set; }
-	public int pointerId { get; set; }
 }
 public interface IEventSystemHandler { }
 public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }

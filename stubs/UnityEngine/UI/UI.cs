@@ -33,8 +33,7 @@ using UnityEngine.Events;
 public abstract class Graphic : UIBehaviour {
 	public virtual Color color { get; set; } = Color.white;
 	public RectTransform rectTransform => (RectTransform)transform;
-	internal float alpha = 1; // the canvas alpha CrossFadeAlpha sets (at once: no tweening here)
-	public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => this.alpha = alpha;
+	public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { } // nothing is drawn
 }
 public abstract class MaskableGraphic : Graphic { }
 
@@ -82,8 +81,7 @@ public class InputField : Selectable {
 	string value = "";
 	public OnChangeEvent onValueChanged => UnityEventBase.Of(ref changed, this);
 	public string text { get => value; set { if (this.value == value) return; this.value = value; onValueChanged.Invoke(value); } }
-	public bool isFocused { get; private set; }
-	public void ActivateInputField() => isFocused = true;
+	public void ActivateInputField() { }
 }
 
 public class ScrollRect : UIBehaviour {
