@@ -98,8 +98,9 @@ public class UnityAmpsAssetsServer : AssetsServer {
 			return;
 		}
 		foreach (var pack in CoreData.Packs) {
-			var versionPath = Path.Combine(Path.Combine(Configuration.GetPacksDirectory(), "Info"), GetFileCodeForPack(pack.packId) + "_assetVersion");
-			var catalogAsset = AmpsAssetManager.Catalog.FirstOrDefault(asset => asset.assetName == GetFileCodeForPack(pack.packId));
+			var fileCode = GetFileCodeForPack(pack.packId);
+			var versionPath = Path.Combine(Configuration.GetPacksDirectory(), "Info", fileCode + "_assetVersion");
+			var catalogAsset = AmpsAssetManager.Catalog.FirstOrDefault(asset => asset.assetName == fileCode);
 			pack.hasUpdate = catalogAsset != null && File.Exists(versionPath) && GameJsonUtils.CompareVersions(catalogAsset.assetVersion, File.ReadAllText(versionPath)) > 0;
 		}
 	}

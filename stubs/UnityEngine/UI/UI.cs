@@ -53,7 +53,7 @@ public class Text : MaskableGraphic {
 	string value = "";
 	public string text { get => value; set => this.value = value ?? ""; } // null keeps "", as Unity's Text
 	// lines wrapped to the rect's width at about half the font size per character
-	public float preferredHeight => (text ?? "").Split('\n')
+	public float preferredHeight => text.Split('\n')
 		.Sum(l => Math.Max(1, (int)Math.Ceiling(l.Length * fontSize * 0.5f / Math.Max(rectTransform.sizeDelta.x, 1)))) * fontSize * 1.15f;
 }
 
