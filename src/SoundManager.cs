@@ -311,7 +311,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
         return sounds[soundId].clip.length;
     }
     
-    public void PlaySound(int soundId, bool isAudioComment = false) {
+    public void PlaySound(int soundId, bool isAudioComment = true) {
 
         // Not functional yet
         if (soundId == Sounds.Camera_Roll)

@@ -172,6 +172,12 @@ public class ServicesTests : TestDataFolder {
 	[Fact]
 	public void GameSoundsPlayOnlyWithVoiceOversOn() {
 		Start();
+		Assert.Contains("Play Sound_Profile_Choose", log.ToString());
+		Run("call SoundManager SoundManager.ToggleVoiceOver false");
+		int restart = log.ToString().Length;
+		Start();
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "tick 10");
+		Assert.DoesNotContain("Play Sound_", log.ToString().Substring(restart)); // the profile prompts are voice-overs too
 		string file = Path.Combine(AssetsServer.Default.GetPackPath("Disney.Calbevo.Packs.DJFavourites"), "sound.wav");
 		Run("call SoundManager SoundManager.LoadGameSound vo_test \"" + file + "\"", "call SoundManager SoundManager.ToggleVoiceOver false",
 			"call SoundManager SoundManager.PlayGameSound vo_test");
