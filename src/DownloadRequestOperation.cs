@@ -146,7 +146,7 @@ public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 
 		long fileSizeInMegabytes = AmpsAssetManager.GetSizeForAsset(fileCode) / (1024L * 1024L);
 
-		AndroidJavaClass activityClass = new AndroidJavaClass("com.cytera.disneyjuniorplay.plugins.DJPMainActivity");
+		AndroidJavaClass activityClass = new AndroidJavaClass("com.disney.disneyjuniorplay.plugins.DJPMainActivity");
 		AndroidJavaObject pluginActivity = activityClass.CallStatic<AndroidJavaObject>("getInstance");
 		pluginActivity.Call("CheckEnoughFreeSpace", fileSizeInMegabytes * 4L);
 		bool hasEnoughSpace = pluginActivity.Call<bool>("HasEnoughFreeSpace");

@@ -75,7 +75,7 @@ public class HelpController : MonoBehaviour
                     break;
                 case 1:
                 
-                    AndroidJavaClass jc = new AndroidJavaClass("com.cytera.disneyjuniorplay.plugins.DJPMainActivity");
+                    AndroidJavaClass jc = new AndroidJavaClass("com.disney.disneyjuniorplay.plugins.DJPMainActivity");
                     string info = jc.CallStatic<string>("getVersionName");
 					panelText.text = CoreData.HelpCopy.customerServiceBody.Replace("1.3", "1.4");
 					panelText.text = panelText.text.Replace("4.x.", "5.x.");

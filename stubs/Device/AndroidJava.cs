@@ -15,7 +15,7 @@ namespace UnityEngine {
 		static bool enoughFreeSpace = true;
 
 		public AndroidJavaObject(string className, params object[] args) {
-			javaClass = className.Replace('/', '.').Replace("com.cytera.", "com.disney."); // src names the plugin both ways
+			javaClass = className.Replace('/', '.');
 			if (javaClass != "java.util.Locale" && javaClass != "com.disney.disneyjuniorplay.plugins.DJPMainActivity")
 				throw new AndroidJavaException("java.lang.ClassNotFoundException: " + className + " (no Android device here)");
 		}
