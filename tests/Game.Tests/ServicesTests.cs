@@ -26,12 +26,10 @@ public class ServicesTests : TestDataFolder {
 		Run("tick 30");
 	}
 
-	// A first run that makes the profile Ann and plays with her (she is the last-played child).
+	// A first run that makes the profile Ann.
 	static void StartWithAnn() {
 		Start();
-		Run("call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
-			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 1",
-			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0");
+		CreateAnn();
 	}
 
 	static AudioSource Music() {

@@ -73,9 +73,8 @@ public class ShopTests : TestDataFolder {
 
 	[Fact]
 	public void OfflineTheBuyButtonAsksForAnInternetConnection() {
-		Run("tick 30", "call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
-			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 1",
-			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0"); // Ann plays: a pack link finds her
+		Run("tick 30");
+		CreateAnn(); // Ann plays: a pack link finds her
 		Environment.SetEnvironmentVariable("CONTENT_SERVER_PORT", "-1");
 		App.Start("disneyjuniorplay://view/packages/" + PackId); // the details page of the pack to buy
 		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "ParentsArea"));

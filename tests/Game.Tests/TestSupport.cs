@@ -57,6 +57,13 @@ public abstract class TestDataFolder : IDisposable {
 		}
 	}
 
+	// Makes the profile Ann on the profile screen and plays with her (she is the last-played child).
+	protected static void CreateAnn() {
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
+			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 1",
+			"call Menu/Profiles Profiles.CreateNewProfile", "tick 30", "call Menu/Profiles Profiles.NewProfileName 0");
+	}
+
 	protected static bool Shown(string path) {
 		return App.Find(path) != null;
 	}
