@@ -6,8 +6,9 @@
 //   tap X Y                   pointer down and up at the screen position
 //   drag X1 Y1 X2 Y2 [STEPS]  pointer down at 1, moved to 2 in STEPS frames (default 5), up at 2
 //   call PATH TYPE.METHOD [ARGS]  a button's on-click: a public method of the component TYPE of the active
-//                             object PATH (names from the root, `/` between), arguments converted to the
-//                             parameters (int, float, bool, string, enum; "quotes" keep spaces); an IEnumerator
+//                             object PATH of the loaded scene (names from the root, `/` between; the app-wide
+//                             objects, PackManager, SoundManager..., are in no scene: refused), arguments
+//                             converted to the parameters (int, float, bool, string, enum; "quotes" keep spaces); an IEnumerator
 //                             is started as a coroutine on the component. TYPE.EVENT [ARG] invokes the listeners
 //                             of a public event or delegate member (Button.onClick, Toggle.onValueChanged true, Clicker.OnClick);
 //                             TYPE.PROPERTY VALUE sets a property as the user does (InputField.text "Ann": typing)
@@ -200,6 +201,9 @@ public static class App {
 
 	static void Call(string path, string typeAndMethod, string[] args) {
 		var go = Find(path) ?? throw new ArgumentException("no active object " + path);
+		if (go.scene.name == "DontDestroyOnLoad") {
+			throw new ArgumentException("no object " + path + " in the loaded scene"); // an app-wide object: no button reaches it
+		}
 		int dot = typeAndMethod.LastIndexOf('.');
 		var type = typeAndMethod.Substring(0, dot);
 		var c = go.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == type || x.GetType().FullName == type)

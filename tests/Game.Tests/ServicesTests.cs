@@ -171,17 +171,20 @@ public class ServicesTests : TestDataFolder {
 	public void GameSoundsPlayOnlyWithVoiceOversOn() {
 		Start();
 		Assert.Contains("Play Sound_Profile_Choose", log.ToString());
-		Run("call SoundManager SoundManager.ToggleVoiceOver false");
+		Run("call Menu/Profiles Profiles.OpenKFTUSettings", "tick 5", "call SettingsAndHelp/Settings/VoiceOver Toggle.isOn false");
 		int restart = log.ToString().Length;
 		Start();
 		Run("call Menu/Profiles Profiles.NewProfileName 0", "tick 10");
 		Assert.DoesNotContain("Play Sound_", log.ToString().Substring(restart)); // the profile prompts are voice-overs too
 		string file = Path.Combine(AssetsServer.Default.GetPackPath("Disney.Calbevo.Packs.DJFavourites"), "sound.wav");
-		Run("call SoundManager SoundManager.LoadGameSound vo_test \"" + file + "\"", "call SoundManager SoundManager.ToggleVoiceOver false",
-			"call SoundManager SoundManager.PlayGameSound vo_test");
+		var sounds = SoundManager.Instance;
+		sounds.StartCoroutine(sounds.LoadGameSound("vo_test", file));
+		Run("tick 5");
+		sounds.PlayGameSound("vo_test");
 		Assert.DoesNotContain("Play vo_test", log.ToString());
 
-		Run("call SoundManager SoundManager.ToggleVoiceOver true", "call SoundManager SoundManager.PlayGameSound vo_test");
+		sounds.ToggleVoiceOver(true);
+		sounds.PlayGameSound("vo_test");
 		Assert.Contains("Play vo_test", log.ToString());
 	}
 

@@ -65,7 +65,7 @@ public class ShopTests : TestDataFolder {
 
 		string message = SmartLocalization.LanguageManager.Instance.GetTextValue("T_shopViewFailedToMakePurchaseMessage");
 		Assert.Equal(message, TextOf("Canvas/ParentsArea/Details/BuyView/Buying/DownloadLabel"));
-		Run("call PackManager PackManager.AddPackToPurchasedPackList " + PackId); // not public: no button reaches it
+		Run("call PackManager PackManager.InstallPack " + PackId, "tick 150"); // app-wide, in no scene: no button reaches it
 		Assert.False(Purchased());
 		Assert.False(Installed());
 		Assert.DoesNotContain(CoreData.Packs, p => p.packId == PackId);

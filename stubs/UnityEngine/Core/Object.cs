@@ -35,6 +35,7 @@ public sealed class GameObject : Object {
 	internal bool active = true, ddol;
 	public GameObject(string name) { this.name = name; transform = new RectTransform { go = this }; comps.Add(transform); EngineHost.all.Add(this); }
 	public Transform transform { get; }
+	public SceneManagement.Scene scene => new SceneManagement.Scene { name = transform.root.gameObject.ddol ? "DontDestroyOnLoad" : EngineHost.activeScene };
 	public bool activeSelf => active;
 	public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 	public void SetActive(bool value) {
