@@ -34,7 +34,7 @@ public class Child  {
 		JsonReader reader = new JsonReader (input, settings);
 		Name = reader.Deserialize ().ToString ();
 		ImageIdx = reader.Deserialize<int> ();
-		Photo = reader.Deserialize ().ToString ();
+		Photo = reader.Deserialize<string> ();
 		IdNum = reader.Deserialize<int> ();
 	}
 
@@ -78,7 +78,7 @@ public class Child  {
 
 	public int NumberOfContentLogsForContent(Content content)
 	{
-		string key = IdNum + CurrentPack.packId + CurrentContent.Path;
+		string key = IdNum + CurrentPack.packId + content.Path;
 		if (PlayerPrefs.HasKey (key)) 
 		{
 			return PlayerPrefs.GetInt (key);

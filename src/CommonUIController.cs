@@ -273,7 +273,7 @@ public class CommonUIController : MonoBehaviour
     public void ShowHelp()
     {
         var info = new Dictionary<string, object>();
-        info.Add("button_pressed", "back_endgame");
+        info.Add("button_pressed", "help_game");
         info.Add("from_location", ChildManager.CurrentChild.CurrentContent.DMOAnalyticsId);
         info.Add("to_location", string.Empty);
         DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", info);
@@ -305,7 +305,7 @@ public class CommonUIController : MonoBehaviour
     public void ShowLeaveGame()
     {
         var info = new Dictionary<string, object>();
-        info.Add("button_pressed", "help_game");
+        info.Add("button_pressed", "back_endgame");
         info.Add("from_location", ChildManager.CurrentChild.CurrentContent.DMOAnalyticsId);
         info.Add("to_location", string.Empty);
         DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", info);

@@ -646,6 +646,10 @@ public class Profiles : SceneMonoSingleton<Profiles>
             {
                 PhotoShootBack();
             }
+            else if (CurrentState == State.ConfirmAvatar)
+            {
+                NewProfileAvatarBack();
+            }
             else
             {
                 ChangeState(CurrentState == State.SelectProfile ? State.SelectProfile : CurrentState - 1);

@@ -114,7 +114,9 @@ namespace SpriteLib
 			string filePath = System.IO.Path.Combine(dir, sheet.ImageFileName);
 			FileInfo finfo = new FileInfo(filePath);
 			WWW imageData = new WWW("file:///" + finfo.FullName);
+			while (!imageData.isDone) {}
 			sheet.Image = imageData.texture;
+			imageData.Dispose();
 			
 			return sheet;
 		}

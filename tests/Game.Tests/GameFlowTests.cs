@@ -79,6 +79,7 @@ namespace GameFlowTestsOfGames {
 				PlayLevel(layer, 0);
 			}
 			Assert.Equal(2, child.Stickers.Count);
+			Assert.Equal(0, child.NumberOfContentLogsForContent(pack.Content.First(c => c.Type == "whackamole"))); // only the catching game was played
 		}
 
 		// Stickers the child won in an earlier run: saved, and not in memory, as after a restart.

@@ -55,6 +55,27 @@ public class MenuTests : TestDataFolder {
 	}
 
 	[Fact]
+	public void AProfileMadeWithTheDefaultPictureComesBackAfterARestart() {
+		StartToProfiles();
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
+			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.CreateNewProfile", "tick 30"); // no photo: null is saved
+		StartToProfiles();
+		Assert.NotNull(ChildManager.Instance.GetChild(0));
+	}
+
+	[Fact]
+	public void BackFromTheAvatarConfirmationGoesBackToThePicturesAndDeletesTheTakenPhoto() {
+		StartToProfiles();
+		Run("call Menu/Profiles Profiles.NewProfileName 0", "call Menu/Profiles/profileNameInputField InputField.text Ann",
+			"call Menu/Profiles Profiles.NewProfileAvatar", "call Menu/Profiles Profiles.AvatarPictureSelected 0", "call Menu/Profiles Profiles.TakeSelfie");
+		string photos = System.IO.Path.Combine(Application.persistentDataPath, "Photos");
+		Assert.Single(System.IO.Directory.GetFiles(photos));
+		Run("key escape");
+		Assert.False(Shown("Menu/Profiles/Selfie")); // not the camera again
+		Assert.Empty(System.IO.Directory.GetFiles(photos));
+	}
+
+	[Fact]
 	public void ChoosingThePackOpensItsAreaWhoseCentredItemLoadsItsGame() {
 		StartToProfiles();
 		CreateProfile(0, "Ann", 1);

@@ -199,7 +199,9 @@ public class ServicesTests : TestDataFolder {
 		Run("pause");
 		Assert.True(Shown("Canvas/CatchingGameLayer/CommonUI/HelpPanel"));
 		Assert.Matches(@"\[analytics\] timing \{location=app, elapsed_time=[1-9]", log.ToString()); // seconds since the start
-		Run("resume", "call Canvas/CatchingGameLayer/CommonUI CommonUIController.UIActionGenerated LeaveGame", "tick 30");
+		Run("resume", "call Canvas/CatchingGameLayer/CommonUI CommonUIController.ShowHelp");
+		Assert.Contains("[analytics] navigation_action {button_pressed=help_game, from_location=d_j_favourites_catching", log.ToString());
+		Run("call Canvas/CatchingGameLayer/CommonUI CommonUIController.UIActionGenerated LeaveGame", "tick 30");
 		Assert.Matches(@"\[analytics\] timing \{location=d_j_favourites_catching, elapsed_time=[0-9]", log.ToString());
 		Assert.True(Shown("Menu/PackArea"));
 	}
