@@ -6,6 +6,7 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	private System.DateTime AppStartTime;
 	private System.DateTime PackStartTime;
 	private System.DateTime ContentStartTime;
+	private bool Paused;
 	
 	protected override void Awake(){
 		base.Awake();
@@ -57,6 +58,7 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	}
 	
 	private void OnApplicationPause(bool paused){
+		Paused = paused;
 		if (paused) {
 			StopTimeApp ();
 		} else {
@@ -65,6 +67,8 @@ public class AnalyticsTimer : AppMonoSingleton<AnalyticsTimer> {
 	}
 	
 	private void OnApplicationQuit() {
-		StopTimeApp ();
+		if (!Paused) {
+			StopTimeApp ();
+		}
 	}
 }

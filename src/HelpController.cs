@@ -77,7 +77,8 @@ public class HelpController : MonoBehaviour
                 
                     AndroidJavaClass jc = new AndroidJavaClass("com.disney.disneyjuniorplay.plugins.DJPMainActivity");
                     string info = jc.CallStatic<string>("getVersionName");
-					panelText.text = CoreData.HelpCopy.customerServiceBody.Replace("1.3", "1.4");
+                    jc.Dispose();
+					panelText.text = CoreData.HelpCopy.customerServiceBody.Replace("1.3", info);
 					panelText.text = panelText.text.Replace("4.x.", "5.x.");
 
                     panelTitle.text = CoreData.HelpCopy.customerServiceTitle;

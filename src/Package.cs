@@ -36,7 +36,7 @@ public class Package : MonoBehaviour
 	}
 
 	void OnDisable() {
-		lastNormDist = 0;
+		lastNormDist = float.NaN;
 	}
 	
 	// Update is called once per frame

@@ -31,12 +31,12 @@ public class SoundManager : AppMonoSingleton<SoundManager>
     
     private void CreateSoundsForCurrentLanguage()
     {
-        Component[] comps = gameObject.GetComponents(typeof(AudioSource));
+        Component[] comps = sounds.GetRange(0, Mathf.Min(sounds.Count, Sounds.Background_Music)).ToArray();
 
         // Delete previous audio sources
         foreach(Component comp in comps)
         {
-            Destroy(comp);
+            Destroy(comp.gameObject);
         }
         
         CreateSoundComponent(Sounds.Intro, "Intro");
@@ -228,7 +228,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
             PlayerPrefs.SetInt("BackgroundMusic", 1);
             
             Dictionary<string, object> context = new Dictionary<string, object>();
-            context.Add("button_pressed", "music_off");
+            context.Add("button_pressed", "music_on");
             DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", context);
         }
         else
@@ -237,7 +237,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
             PlayerPrefs.SetInt("BackgroundMusic", 0);
             
             Dictionary<string, object> context = new Dictionary<string, object>();
-            context.Add("button_pressed", "music_on");
+            context.Add("button_pressed", "music_off");
             DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("navigation_action", context);
         }
     }
@@ -416,7 +416,7 @@ public class SoundManager : AppMonoSingleton<SoundManager>
     {
         foreach (KeyValuePair<string, AudioSource> pair in gameSounds) {
             pair.Value.Stop();
-            DestroyImmediate(pair.Value);
+            DestroyImmediate(pair.Value.gameObject);
         }
         
         gameSounds.Clear();

@@ -10,7 +10,7 @@ namespace UnityEngine {
 		public AndroidJavaException(string message) : base(message) {}
 	}
 
-	public class AndroidJavaObject {
+	public class AndroidJavaObject : IDisposable {
 		readonly string javaClass;
 		static bool enoughFreeSpace = true;
 
@@ -23,6 +23,7 @@ namespace UnityEngine {
 		public T Call<T>(string methodName, params object[] args) => (T)Answer(methodName, args, false);
 		public void Call(string methodName, params object[] args) => Answer(methodName, args, false);
 		public T CallStatic<T>(string methodName, params object[] args) => (T)Answer(methodName, args, true);
+		public void Dispose() {}
 
 		object Answer(string method, object[] args, bool isStatic) {
 			var culture = CultureInfo.CurrentCulture;
