@@ -104,6 +104,7 @@ public class Content
 		content.Type = jsonContent.Get("type").ToLowerInvariant();
 		content.Path = jsonContent.Get("contentPath");
 		content.Title = jsonContent.Get("title");
+		content.Pack = pack;
 		string thumbRelativePath = jsonContent.Get("thumbImage");
 		content.ThumbImage = System.IO.Path.Combine(pack.assetPath, thumbRelativePath);  
 		

@@ -63,7 +63,7 @@ public class AFDownloadRequestOperation : DownloadRequestOperation
 		if (Www.error != null)
         {
             if (this.OnError != null)
-				this.OnError(this, null);
+				this.OnError(this, new Exception(Www.error));
         }
 		else
 		{
@@ -72,6 +72,8 @@ public class AFDownloadRequestOperation : DownloadRequestOperation
 			if (OnSuccess != null)
 				this.OnSuccess(this, Www.bytes);
 		}
+
+		Www.Dispose();
     }
 
 	public override void Pause()
@@ -116,10 +118,11 @@ public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 	public override void Cancel(MonoBehaviour context)
 	{
 		if (OnError != null)
-			OnError(this, new Exception(Www.error));
+			OnError(this, new Exception(Www == null ? null : Www.error));
 
 		context.StopCoroutine(runner);
-		Www.Dispose();
+		if (Www != null)
+			Www.Dispose();
 		Www = null;
 		runner = null;
 	}
@@ -150,6 +153,8 @@ public class UnityAmpsDownloadRequestOperation : DownloadRequestOperation
 		AndroidJavaObject pluginActivity = activityClass.CallStatic<AndroidJavaObject>("getInstance");
 		pluginActivity.Call("CheckEnoughFreeSpace", fileSizeInMegabytes * 4L);
 		bool hasEnoughSpace = pluginActivity.Call<bool>("HasEnoughFreeSpace");
+		pluginActivity.Dispose();
+		activityClass.Dispose();
 
 		if (!hasEnoughSpace)
 			yield return context.StartCoroutine(SceneMonoSingleton<PackManager>.Instance.NotEnoughFreeSpace());
@@ -203,7 +208,7 @@ public class UnityAmpsDownloadRequestOperationWithWebClient : DownloadRequestOpe
 	private DMOAssetManager AmpsAssetManager;
 	private string fileCode;
 	private Coroutine runner;
-	private WWW Www;
+	private WebClient webClient;
 	private float progress;
 
 	public UnityAmpsDownloadRequestOperationWithWebClient(DMOAssetManager AmpsAssetManager, string fileCode, string targetFilePath)
@@ -216,11 +221,15 @@ public class UnityAmpsDownloadRequestOperationWithWebClient : DownloadRequestOpe
 	public override void Cancel(MonoBehaviour context)
 	{
 		if (OnError != null)
-			OnError(this, new Exception(Www.error));
+			OnError(this, new OperationCanceledException());
 
 		context.StopCoroutine(runner);
-		Www.Dispose();
-		Www = null;
+		if (webClient != null)
+		{
+			webClient.CancelAsync();
+			webClient.Dispose();
+		}
+		webClient = null;
 		runner = null;
 	}
 
@@ -240,7 +249,7 @@ public class UnityAmpsDownloadRequestOperationWithWebClient : DownloadRequestOpe
 		bool isDone = false;
 		Exception error = null;
 
-		WebClient webClient = new WebClient();
+		webClient = new WebClient();
 		webClient.DownloadFileCompleted += (object sender, AsyncCompletedEventArgs e) =>
 		{
 			error = e.Error;
@@ -254,6 +263,7 @@ public class UnityAmpsDownloadRequestOperationWithWebClient : DownloadRequestOpe
 
 		while (!isDone)
 			yield return new WaitForSeconds(0.5f);
+		webClient.Dispose();
 
 		if (error != null)
 		{

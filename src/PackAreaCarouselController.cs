@@ -137,7 +137,7 @@ public class PackAreaCarouselController : MonoBehaviour
 						// If the pack is null it means that it isn't currently visible in the Pack Area so it should be displayed as a link.
 						Pack packIsVisible = CoreData.Packs.FirstOrDefault(p => p.packId == tlink);
 						PackShopItem itemIsVisible = CoreData.PackShopItems.FirstOrDefault(p => p.packId == tlink);
-						if(packIsVisible == null) {
+						if(packIsVisible == null && itemIsVisible != null) {
 							return itemIsVisible;
 						}
 					}

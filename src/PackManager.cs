@@ -249,6 +249,9 @@ public class PackManager : AppMonoSingleton<PackManager> {
 
 		} else {
 			Debug.Log("Unzip error!");
+			if (OnFailDownloadingBundle != null) {
+				OnFailDownloadingBundle(packName);
+			}
 		}
 		yield break;
 	}
@@ -514,9 +517,10 @@ public class PackManager : AppMonoSingleton<PackManager> {
 				Directory.Delete(packPath, true);
 			} catch {
 				onError();
+				return;
 			}
-			onCompleted();
 		}
+		onCompleted();
 	}
 
 	public Bundle GetBundleForPack(string packId) {

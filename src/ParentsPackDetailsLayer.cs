@@ -467,6 +467,7 @@ public class ParentsPackDetailsLayer : MonoBehaviour
 		}
 
 		ShowInstall = false;
+		ShowInstallUpdate = false;
 		ShowDelete = false;
 		ShowUpdate = false;
 

@@ -80,11 +80,11 @@ public class UnityAmpsAssetsServer : AssetsServer {
 		var nameList = new []{ assetNamePacksForLang, assetNameBundlesForLang };
 		foreach (var name in nameList) {
 			var versionPath = Path.Combine(folder, name + "_assetVersion");
-			var currentVersionText = File.ReadAllText(versionPath);
+			var currentVersionText = File.Exists(versionPath) ? File.ReadAllText(versionPath) : null;
 			
 			var catalogAsset = assets.FirstOrDefault (asset => asset.assetName == name);
 			
-			if (GameJsonUtils.CompareVersions (catalogAsset.assetVersion, currentVersionText) > 0) {
+			if (catalogAsset != null && GameJsonUtils.CompareVersions (catalogAsset.assetVersion, currentVersionText) > 0) {
 				return true;
 			}
 		}
@@ -282,6 +282,10 @@ public class UnityAmpsAssetsServer : AssetsServer {
 		var bindingsPath = Path.Combine(infoPath, "IAPBinding.json");
 		
 		DownloadIAPBindings ();
+		if (!File.Exists (bindingsPath)) {
+			IAPBindings = new Dictionary<string, string>();
+			return;
+		}
 		var bytes = File.ReadAllBytes (bindingsPath);
 		var jsonText = Encoding.UTF8.GetString (bytes);
 		var jsonReader = new JsonReader(jsonText);
@@ -312,13 +316,13 @@ public class UnityAmpsAssetsServer : AssetsServer {
 		
 		bool shouldDownloadIAPBindings = false;
 	
-		var catalogAsset = assets.FirstOrDefault (asset => asset.assetName == bindingsAssetName);
+		var catalogAsset = assets == null ? null : assets.FirstOrDefault (asset => asset.assetName == bindingsAssetName);
 		
 		if(!File.Exists(versionPath)){
 			shouldDownloadIAPBindings = true;
 		} else {
 			var currentVersionText = File.ReadAllText(versionPath);
-			if(GameJsonUtils.CompareVersions (catalogAsset.assetVersion, currentVersionText) != 0){
+			if(catalogAsset != null && GameJsonUtils.CompareVersions (catalogAsset.assetVersion, currentVersionText) != 0){
 				shouldDownloadIAPBindings = true;
 			}
 		}

@@ -23,7 +23,7 @@ namespace UnityEngine {
 		public T Call<T>(string methodName, params object[] args) => (T)Answer(methodName, args, false);
 		public void Call(string methodName, params object[] args) => Answer(methodName, args, false);
 		public T CallStatic<T>(string methodName, params object[] args) => (T)Answer(methodName, args, true);
-		public void Dispose() {}
+		public void Dispose() {} // no Java reference to release off-device
 
 		object Answer(string method, object[] args, bool isStatic) {
 			var culture = CultureInfo.CurrentCulture;

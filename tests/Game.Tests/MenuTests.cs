@@ -89,6 +89,7 @@ public class MenuTests : TestDataFolder {
 
 		Run("tick 45"); // the pack area's intro scroll: one item per content, titled in the pack's font colour
 		var pack = ChildManager.CurrentChild.CurrentPack;
+		Assert.Equal("d_j_favourites_catching", pack.Content.First().DMOAnalyticsId); // each item is read with its pack
 		var titles = UnityEngine.Object.FindObjectsOfType<Clicker>().SelectMany(c => c.transform.Cast<Transform>()).Where(t => t.name == "Title").Select(t => t.GetComponent<Text>()).ToList();
 		Assert.Equal(pack.Content.Select(c => c.Title), titles.Select(t => t.text));
 		Assert.NotEqual(Color.white, pack.fontColor);

@@ -128,6 +128,10 @@ public class ShopTests : TestDataFolder {
 			Assert.True(App.TickUntil(() => Shown("Canvas/ParentsArea/Details/BuyView/BuyingSuccessfulVariant") || Shown("Canvas/ParentsArea/Details/BuyView/BuyingSuccessful")));
 			Run("call Canvas/ParentsArea ParentsAreaLayer.OnBackPressed", "call Canvas/ParentsArea/Shop/MyPacks ParentsMyPackCarousel.ClickListener 0", "tick 5");
 			Assert.True(Shown("Canvas/ParentsArea/Details/Buttons/InstalledButton"));
+			Run("call Canvas/ParentsArea ParentsAreaLayer.OnBackPressed", "call Canvas/ParentsArea/Shop/ShopCarousel ParentsShopCarousel.ClickListener 0",
+				"tick 5", "call Canvas/ParentsArea/Details ParentsPackDetailsLayer.BuyPressed", "tick 60"); // another pack, not owned: Buy buys
+			Assert.False(Installed());
+			Assert.False(Purchased());
 
 			App.Start(); // the same versions: no update
 			Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
@@ -149,6 +153,61 @@ public class ShopTests : TestDataFolder {
 		App.Server.Start();
 		PackManager.Instance.RestartCurrentDownload();
 		Assert.True(App.TickUntil(Installed));
+	}
+
+	[Fact]
+	public void ACorruptPackArchiveCallsOnFail() {
+		string zip = Path.Combine(AppContext.BaseDirectory, "content", "Broken_en_1136x640.zip");
+		File.WriteAllText(zip, "not a zip");
+		try {
+			AssetsServer.Default = new UnityAmpsAssetsServer(); // its catalog is read again, with the archive
+			PackManager.Instance.GetPackWithName("Disney.Calbevo.Packs.Broken");
+			Assert.True(App.TickUntil(() => failed != null, 300));
+			Assert.Equal("Disney.Calbevo.Packs.Broken", failed);
+		} finally {
+			File.Delete(zip);
+		}
+	}
+
+	[Fact]
+	public void CancellingADownloadCallsOnFailAndStopsIt() {
+		AssetsServer.Default = new UnityAmpsAssetsServer(); // the catalog is still to come when the cancel comes
+		PackManager.Instance.InstallPack(PackId);
+		PackManager.Instance.CancelCurrentOperation(); // the progress view's cancel
+		Assert.Equal(PackId, failed);
+		Run("tick 60");
+		Assert.False(Installed());
+
+		var manager = new DMOAssetManager();
+		PackManager.Instance.StartCoroutine(manager.DownloadCatalogCoroutine());
+		Assert.True(App.TickUntil(() => manager.Catalog != null));
+		var op = new UnityAmpsDownloadRequestOperationWithWebClient(manager, "MickeyFriends_en_1136x640", Path.Combine(dataDir, "pack.zip"));
+		Exception error = null;
+		op.OnError = (o, e) => error = e;
+		op.Start(PackManager.Instance);
+		op.Cancel(PackManager.Instance);
+		Assert.IsType<OperationCanceledException>(error);
+	}
+
+	[Fact]
+	public void StoreBindingsMissingAfterAFailedDownloadAreNoneAndAnOfflineStartReadsTheSavedOnes() {
+		App.Server.Stop();
+		Assert.Null(AssetsServer.Default.GetIAPBinding(Bundle));
+		App.Server.Start();
+		Assert.Equal(Bundle, AssetsServer.Default.GetIAPBinding(Bundle));
+
+		Environment.SetEnvironmentVariable("CONTENT_SERVER_PORT", "-1");
+		App.Start(); // no catalog
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+		Assert.Equal(Bundle, AssetsServer.Default.GetIAPBinding(Bundle));
+	}
+
+	[Fact]
+	public void ShopDataWhoseVersionFileIsMissingStillLoads() {
+		File.Delete(Path.Combine(Configuration.GetPacksDirectory(), "Info", "packs_en_normal_assetVersion"));
+		App.Start();
+		Assert.True(App.TickUntil(() => SceneManager.GetActiveScene().name == "Menu"));
+		Assert.Contains(CoreData.Bundles, b => b.bundleId == Bundle);
 	}
 }
 }
