@@ -453,7 +453,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         if (p.x > CatchingGameModel.MaxXPosition) p.x = CatchingGameModel.MaxXPosition;
 
         //do the animation
-        float dist = Vector3.Distance(p, eventData.position);
+        float dist = p.x - CatchingRect.anchoredPosition.x;
 
         if (dist > 5)
         {

@@ -13,6 +13,7 @@ public class PlacementGameSource : MonoBehaviour, IBeginDragHandler, IDragHandle
 
 	public void OnDrag(PointerEventData eventData)
 	{
+		bool routeToParent; // this frame's route; the field keeps the one the drag began with, for its end
 		if (Mathf.Abs(eventData.delta.x) < Mathf.Abs(eventData.delta.y)) {
 			routeToParent = true;
 		} else {

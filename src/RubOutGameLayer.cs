@@ -620,6 +620,8 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
 
         foreach (RubOutGameItem roi in Covers)
 		{
+            // each cover is judged by its own check points only: without them it stays covered
+            eColor = nColor = wColor = sColor = cColor = Color.white;
             Texture2D maskTex = ((Material)meshRenderer.material).GetTexture("_MaskTex") as Texture2D;
 
 			if (roi.CheckPoints.Count > 0) 
@@ -720,6 +722,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
         if (clearedCover != null)
         {
             Covers.Remove(clearedCover);
+            Covers.RemoveAll(ClearedCovers.Contains); // every cover cleared in this pass, not only the last
         }
         
         if (ItemsToClear <= 0 && !IsDone)

@@ -284,13 +284,14 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 		var wp = CurrentLevel.Positions[mole.Tag];
 		wp.Collectable = false;
 		wp.Entering = false;
+		mole.WasHit = false;
 	}
 	
 	public void MoleOn(Mole mole)
 	{
 		var lvl = CurrentLevel;
 		var time = UnityEngine.Random.Range(lvl.MinWait,lvl.MaxWait);
-		StartCoroutine(AwaitSendMoleOff(mole,time));
+		mole.Waiting = StartCoroutine(AwaitSendMoleOff(mole,time));
 		var wp = lvl.Positions[mole.Tag]; 
 		wp.Collectable = true;
 		wp.Entering = false;
@@ -314,6 +315,7 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 	
 	public void MoleOff(Mole mole)
 	{
+		StopCoroutine(mole.Waiting);
 		AvailablePos.Add(mole.Tag);
 		if (!WhackGameModel.AlwaysOn){
 			RemoveMole(mole);
@@ -586,6 +588,7 @@ public class Mole
 	public GameObject GameObject;
 	public XAnimation Anim;
 	public bool WasHit;
+	public Coroutine Waiting; // the wait before it goes off by itself; stopped when it goes off
 
 	public void StopAllActions()
 	{

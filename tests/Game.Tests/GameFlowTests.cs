@@ -149,7 +149,9 @@ namespace GameFlowTestsOfGames {
 			Assert.Equal(game.MinXPosition, catcher.anchoredPosition.x);
 			EngineHost.PointerDrag(new Vector2(2000, 60));
 			Assert.Equal(game.MaxXPosition, catcher.anchoredPosition.x);
-			EngineHost.PointerUp(new Vector2(2000, 60));
+			EngineHost.PointerDrag(new Vector2(300, 60)); // back to the left: the catcher turns left
+			Assert.Same(SpriteLib.SpriteCache.Instance.Cache["catcher_moveLeft_1.png"].Sprite, catcher.GetComponent<Image>().sprite);
+			EngineHost.PointerUp(new Vector2(300, 60));
 
 			// late in the level (2 s left), the catcher goes under the first clock: the time and the clock go back
 			var timeLeft = typeof(CatchingGameLayer).GetField("TimeLeft", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Game.Tests;
 using SpriteLib;
 using UnityEngine;
@@ -46,6 +47,13 @@ public class GameTests : TestDataFolder {
 			EngineHost.PointerDrag(OnScreen(layer, p));
 		}
 		EngineHost.PointerUp(OnScreen(layer, path[path.Length - 1]));
+	}
+
+	void EditContent(string folder, System.Action<JsonNode> edit) {
+		string file = Path.Combine(AssetsServer.Default.GetPackPath(PackId), folder, "content.json");
+		var json = JsonNode.Parse(File.ReadAllText(file));
+		edit(json);
+		File.WriteAllText(file, json.ToJsonString());
 	}
 
 	Content ContentOf(string type) {
@@ -158,6 +166,42 @@ public class GameTests : TestDataFolder {
 	}
 
 	[Fact]
+	public void AlwaysOnAGoodMoleHitComesBackOnAndGoesOffAgain() {
+		EditContent("Whack", json => {
+			json["alwaysOn"] = true;
+			foreach (var position in json["levels"][0]["positions"].AsArray()) {
+				position["items"].AsArray().RemoveAt(1); // moles only
+			}
+		});
+		var layer = Play<WhackGameLayer>("whackamole", "GameWhackAMole");
+		var positions = ((WhackLevelModel)layer.Model.Levels[0]).Positions;
+		Mole mole = null;
+		Assert.True(TickUntil(() => (mole = layer.Moles.FirstOrDefault(m => positions[m.Tag].Collectable)) != null, 30 * 3));
+		Tap(layer, positions[mole.Tag].HitArea.center);
+		Assert.True(TickUntil(() => positions[mole.Tag].Collectable, 30 * 6));
+		Assert.True(TickUntil(() => !positions[mole.Tag].Collectable, 30 * 3)); // its wait is 1-2 s
+	}
+
+	[Fact]
+	public void AMoleComingOnWhereABadOneWasHitStaysHittableTillItsOwnWaitEnds() {
+		EditContent("Whack", json => {
+			var level = json["levels"][0];
+			level["positions"].AsArray().RemoveAt(2);
+			level["positions"].AsArray().RemoveAt(1);
+			level["positions"][0]["items"].AsArray().RemoveAt(0); // bombs only
+			level["minWait"] = 2.0;
+		});
+		var layer = Play<WhackGameLayer>("whackamole", "GameWhackAMole");
+		var position = ((WhackLevelModel)layer.Model.Levels[0]).Positions[0];
+		Assert.True(TickUntil(() => position.Collectable, 30 * 3));
+		float hit = Time.time;
+		Tap(layer, position.HitArea.center);
+		Assert.True(TickUntil(() => position.Collectable, 30 * 2)); // the next one, a second after the hit
+		TickUntil(() => Time.time > hit + 2.1f); // past the first one's wait
+		Assert.True(position.Collectable);
+	}
+
+	[Fact]
 	public void RubbingEveryCoverRevealsTheItemsAndEndsTheGame() {
 		var layer = Play<RubOutGameLayer>("ruboutgame", "GameRubOut");
 		Tick(10);
@@ -168,6 +212,31 @@ public class GameTests : TestDataFolder {
 			}
 		}
 		Assert.True(TickUntil(() => layer.IsGameOver, 30 * 20));
+	}
+
+	[Fact]
+	public void RubbedCoversClearOnceEachAndACoverWithoutCheckPointsStaysCovered() {
+		EditContent("RubOut", json => {
+			var items = json["levels"][0]["items"].AsArray();
+			var third = items[1].DeepClone();
+			third.AsObject().Remove("checkPoints");
+			third["coverSprite"]["x"] = 470;
+			third["animation"]["name"] = "cow";
+			items.Add(third);
+		});
+		var layer = Play<RubOutGameLayer>("ruboutgame", "GameRubOut");
+		Tick(10);
+		foreach (var item in ((RubOutLevelModel)layer.Model.Levels[0]).Items.Take(2)) {
+			Rect r = item.HitArea;
+			for (float y = r.yMin; y < r.yMax; y += 6) {
+				Drag(null, new Vector2(r.xMin, y), new Vector2(r.center.x, y), new Vector2(r.xMax, y));
+			}
+		}
+		using (var log = new ConsoleLog()) {
+			Tick(30 * 8); // checks at 5, 6, 7 s
+			Assert.Equal(2, log.ToString().Split("id:actionA_").Length - 1);
+		}
+		Assert.False(layer.IsGameOver);
 	}
 
 	static AudioSource GameSound(string id) {
@@ -223,12 +292,21 @@ public class GameTests : TestDataFolder {
 		Assert.True(TickUntil(() => child.Stickers.Count == 1, 30 * 10));
 	}
 
+	// Where the carousel items' scroll view would be: counts the drags that begin and end on it.
+	public class ScrollView : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, UnityEngine.EventSystems.IEndDragHandler {
+		public int Begun, Ended;
+		public void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData) { Begun++; }
+		public void OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData) { Ended++; }
+	}
+
 	[Fact]
 	public void AnItemDroppedOnAnotherTargetGoesBackToTheCarousel() {
 		var layer = Play<PlacementGameLayer>("placementgame", "GamePlacement");
 		var level = (PlacementLevelModel)layer.Model.Levels[0];
 		var source = UnityEngine.Object.FindObjectsOfType<PlacementGameSource>().First(s => s.Item.Target == 0);
+		var scrollView = layer.Game.transform.Find("Carousel").gameObject.AddComponent<ScrollView>();
 		DragOnto(layer, source, level.targets[1]);
+		Assert.Equal(scrollView.Begun, scrollView.Ended); // the drag that began on the scroll view ends there too
 		Assert.True(source.gameObject.activeSelf);
 		Assert.False(layer.IsDragging);
 		Assert.All(UnityEngine.Object.FindObjectsOfType<PlacementGameTarget>(), t => Assert.Null(t.Item));
