@@ -331,7 +331,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 
         bool shouldPlayCatcherAnim = false;
 
-        for (int i = 0; i < FallingItemsList.Count; i++)
+        for (int i = FallingItemsList.Count - 1; i >= 0; i--)
         {
             GameObject go = FallingItemsList[i];
 

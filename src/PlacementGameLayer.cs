@@ -135,7 +135,7 @@ public class PlacementGameLayer : ContentLayer, IPointerDownHandler {
 		PlacedCount++;
 		SoundManager.Instance.PlayGameSound("drop");
 		if (Model.vo_encourage.Count > 0 && PlacedCount % CurrentLevel.EncourageRate == 0) {
-			PlayVO("vo_encourage" + (PlacedCount / CurrentLevel.EncourageRate % Model.vo_encourage.Count + 1));
+			PlayVO("vo_encourage" + ((PlacedCount / CurrentLevel.EncourageRate - 1) % Model.vo_encourage.Count + 1));
 		}
 		if (PlacedCount == CurrentLevel.items.Count(item => item.Correct)) {
 			SoundManager.Instance.PlayGameSound("done");

@@ -814,7 +814,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
         bool overCover = false;
         foreach (RubOutGameItem roi in Covers)
         {
-            if (roi.HitArea.Contains(eventData.position))
+            if (roi.HitArea.Contains(GetComponent<RectTransform>().ToLayer(eventData.position)))
             {
                 overCover = true;
                 break;
@@ -847,7 +847,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
         bool overCover = false;
         foreach (RubOutGameItem roi in Covers)
         {
-            if (roi.HitArea.Contains(eventData.position))
+            if (roi.HitArea.Contains(GetComponent<RectTransform>().ToLayer(eventData.position)))
             {
                 overCover = true;
                 break;

@@ -16,6 +16,7 @@ public class SpotAnimationController2: MonoBehaviour {
 	}
 
 	void OnDisable() {
+		StopAllCoroutines();
 	}
 
 	void OnEnable() {

@@ -345,7 +345,7 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 		if(HitCount % lvl.EncourageRate == 0 && extraScore>0 && Model.vo_encourage.Count > 0){
 
 			EncCount++;
-			if(EncCount>=Model.vo_encourage.Count){
+			if(EncCount>Model.vo_encourage.Count){
 				EncCount=1;
 			}
 			SoundManager.Instance.PlayGameSound("vo_encourage"+EncCount);
@@ -374,7 +374,7 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 			PlayParticleAt(mole.GameObject, false);
 			if(WhackGameModel.vo_wrong.Count > 0){
 				WrongCount++;
-				if(WrongCount>=WhackGameModel.vo_wrong.Count){
+				if(WrongCount>WhackGameModel.vo_wrong.Count){
 					WrongCount=1;
 				}
 				SoundManager.Instance.PlayGameSound("vo_wrong"+WrongCount);
