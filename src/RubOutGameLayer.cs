@@ -812,9 +812,10 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     public void OnDrag(UnityEngine.EventSystems.PointerEventData eventData)
     {
         bool overCover = false;
+        Vector2 point = GetComponent<RectTransform>().ToLayer(eventData.position);
         foreach (RubOutGameItem roi in Covers)
         {
-            if (roi.HitArea.Contains(GetComponent<RectTransform>().ToLayer(eventData.position)))
+            if (roi.HitArea.Contains(point))
             {
                 overCover = true;
                 break;
@@ -845,9 +846,10 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     public void OnBeginDrag(UnityEngine.EventSystems.PointerEventData eventData)
     {
         bool overCover = false;
+        Vector2 point = GetComponent<RectTransform>().ToLayer(eventData.position);
         foreach (RubOutGameItem roi in Covers)
         {
-            if (roi.HitArea.Contains(GetComponent<RectTransform>().ToLayer(eventData.position)))
+            if (roi.HitArea.Contains(point))
             {
                 overCover = true;
                 break;
