@@ -199,7 +199,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
                 }
 
                 // play tap audio
-                SoundManager.Instance.PlayEffect(3);
+                SoundManager.Instance.PlayEffect(Effects.Click2);
             }
         }   
     }
@@ -343,7 +343,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
         deleteTransform.Find("Profile").Find("Name").GetComponent<Text>().text = child.Name;
 
         // play tap audio
-        SoundManager.Instance.PlayEffect(3);
+        SoundManager.Instance.PlayEffect(Effects.Click2);
 
         UpdateView();
     }
@@ -554,14 +554,14 @@ public class Profiles : SceneMonoSingleton<Profiles>
 
     public void TakeSelfie()
     {
-        SoundManager.Instance.PlayEffect(1);
+        SoundManager.Instance.PlayEffect(Effects.Camera);
         
         RectTransform overlayRectTransform = transform.Find("Selfie").Find("Overlay").GetComponent<RectTransform>();
 
         float wScale = (float)Screen.width / (float)webCamTexture.width;
         float hScale = (float)Screen.height / (float)webCamTexture.height;
 
-        float overlayScalingFactor = (float)Screen.height / 768f;
+        float overlayScalingFactor = Screen.height / 768f;
 
         int x = Mathf.FloorToInt((Screen.width - (overlayRectTransform.sizeDelta.x * overlayScalingFactor)) / 2.0f / wScale);
         int y = Mathf.FloorToInt((Screen.height - (overlayRectTransform.sizeDelta.y * overlayScalingFactor)) / 2.0f / hScale);
@@ -627,7 +627,7 @@ public class Profiles : SceneMonoSingleton<Profiles>
 
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            SoundManager.Instance.PlayEffect(0);
+            SoundManager.Instance.PlayEffect(Effects.Back);
 
             if (CurrentState == State.SelectProfile)
             {
