@@ -29,8 +29,7 @@ public class Child  {
 		// load a child with the id of i
 		var settings = new JsonFx.Json.JsonReaderSettings();
 		settings.TypeHintName = "__type";
-		string input = null;
-		input = PlayerPrefs.GetString (i + ChildDetailsReg);
+		string input = PlayerPrefs.GetString (i + ChildDetailsReg);
 		JsonReader reader = new JsonReader (input, settings);
 		Name = reader.Deserialize ().ToString ();
 		ImageIdx = reader.Deserialize<int> ();
@@ -51,10 +50,10 @@ public class Child  {
 			}
 		}
 
-		foreach (var k in PackIds.AllPacks) 
+		foreach (var packId in PackIds.AllPacks) 
 		{
-			PlayerPrefs.DeleteKey (IdNum + k + StickersOwnedReg);
-			PlayerPrefs.DeleteKey (IdNum + k + StickersPlacedReg);
+			PlayerPrefs.DeleteKey (IdNum + packId + StickersOwnedReg);
+			PlayerPrefs.DeleteKey (IdNum + packId + StickersPlacedReg);
 		}
 		PlayerPrefs.DeleteKey (IdNum + ChildDetailsReg);
 		PlayerPrefs.Save ();
@@ -127,11 +126,11 @@ public class Child  {
 			settings.TypeHintName = "__type";
 			StringBuilder output = new StringBuilder();
 			JsonWriter writer = new JsonWriter(output, settings);
-			foreach (var k in Stickers) 
+			foreach (var sticker in Stickers) 
 			{
-				writer.Write (k.Image);
-				writer.Write (k.ContentTitle);
-				writer.Write (k.ContentType);
+				writer.Write (sticker.Image);
+				writer.Write (sticker.ContentTitle);
+				writer.Write (sticker.ContentType);
 			}
 
 			PlayerPrefs.SetString (IdNum + CurrentPack.packId + StickersOwnedReg, output.ToString ());
@@ -157,19 +156,18 @@ public class Child  {
 		{
 			var settings = new JsonFx.Json.JsonReaderSettings();
 			settings.TypeHintName = "__type";
-			string input = null;
-			input = PlayerPrefs.GetString (IdNum + CurrentPack.packId + StickersOwnedReg);
+			string input = PlayerPrefs.GetString (IdNum + CurrentPack.packId + StickersOwnedReg);
 			JsonReader reader = new JsonReader (input, settings);
 			while (true) 
 			{
-				object id = reader.Deserialize<string>();
-				if (id == null)
+				string image = reader.Deserialize<string>();
+				if (image == null)
 				{
 					break;
 				}
                 string title = reader.Deserialize<string>();
 				string type = reader.Deserialize<string>();
-				Sticker sticker = new Sticker() { Image = (string)id, ContentTitle = title, ContentType = type };
+				Sticker sticker = new Sticker() { Image = image, ContentTitle = title, ContentType = type };
 				AddStickersObject (sticker);
 			}
 		}
@@ -182,9 +180,9 @@ public class Child  {
 		settings.TypeHintName = "__type";
 		StringBuilder output = new StringBuilder();
 		JsonWriter writer = new JsonWriter(output, settings);
-		foreach (var k in stickerPositions) 
+		foreach (var stickerPosition in stickerPositions) 
 		{
-			writer.Write (k);
+			writer.Write (stickerPosition);
 		}
 
 		PlayerPrefs.SetString (IdNum + CurrentContent.Pack.packId + StickersPlacedReg, output.ToString ());
@@ -199,17 +197,16 @@ public class Child  {
 		{
 			var settings = new JsonFx.Json.JsonReaderSettings();
 			settings.TypeHintName = "__type";
-			string input = null;
-			input = PlayerPrefs.GetString (IdNum + ChildManager.CurrentChild.CurrentContent.Pack.packId + StickersPlacedReg);
+			string input = PlayerPrefs.GetString (IdNum + ChildManager.CurrentChild.CurrentContent.Pack.packId + StickersPlacedReg);
 			JsonReader reader = new JsonReader (input, settings);
 			while (true) 
 			{
-				object id = reader.Deserialize ();
-				if (id == null) 
+				object stickerPosition = reader.Deserialize ();
+				if (stickerPosition == null) 
 				{
 					break;
 				}
-				stickers.Add(id.ToString());
+				stickers.Add(stickerPosition.ToString());
 			}
 		}
         return stickers;
