@@ -54,7 +54,7 @@ public class HelpController : MonoBehaviour
     }
     void AddListener(Toggle t, int index)
     {
-        t.onValueChanged.AddListener(delegate (bool leak)
+        t.onValueChanged.AddListener(delegate (bool isOn)
         {
             ValueChangedListener(t, index);
         });
@@ -76,9 +76,9 @@ public class HelpController : MonoBehaviour
                 case 1:
                 
                     AndroidJavaClass jc = new AndroidJavaClass("com.disney.disneyjuniorplay.plugins.DJPMainActivity");
-                    string info = jc.CallStatic<string>("getVersionName");
+                    string versionName = jc.CallStatic<string>("getVersionName");
                     jc.Dispose();
-					panelText.text = CoreData.HelpCopy.customerServiceBody.Replace("1.3", info);
+					panelText.text = CoreData.HelpCopy.customerServiceBody.Replace("1.3", versionName);
 					panelText.text = panelText.text.Replace("4.x.", "5.x.");
 
                     panelTitle.text = CoreData.HelpCopy.customerServiceTitle;
