@@ -27,12 +27,12 @@ namespace SpriteLib
                 }
             }
             sheet.Image = Path.Combine(finfo.DirectoryName, sheet.ImageFileName).LoadTextureFromDisk();
-            foreach (string[] f in rows)
+            foreach (string[] row in rows)
             {
-                int h = int.Parse(f[4]);
+                int h = int.Parse(row[4]);
                 // frames are kept top-left based as in a plist
-                var frame = new Frame(f[0], int.Parse(f[1]), sheet.Image.height - int.Parse(f[2]) - h, int.Parse(f[3]), h,
-                    float.Parse(f[5], CultureInfo.InvariantCulture), float.Parse(f[6], CultureInfo.InvariantCulture));
+                var frame = new Frame(row[0], int.Parse(row[1]), sheet.Image.height - int.Parse(row[2]) - h, int.Parse(row[3]), h,
+                    float.Parse(row[5], CultureInfo.InvariantCulture), float.Parse(row[6], CultureInfo.InvariantCulture));
                 frame.SpriteSheet = sheet;
                 sheet.Frames.Add(frame);
             }

@@ -34,7 +34,7 @@ namespace SpriteLib
         public float GetAnimationLength(string name)
         {
             AnimationDefinition def;
-            return animations.TryGetValue(name, out def) && def != null ? def.Frames.Length * def.MillisBetweenFrames : 0;
+            return animations.TryGetValue(name, out def) && def != null ? def.Frames.Length * def.SecondsBetweenFrames : 0;
         }
 
         public void PlayAnimation(string name, Action onDone = null)
@@ -57,7 +57,7 @@ namespace SpriteLib
                 return;
             }
             elapsed += Time.deltaTime;
-            float step = Mathf.Max(current.MillisBetweenFrames, 0.001f);
+            float step = Mathf.Max(current.SecondsBetweenFrames, 0.001f);
             while (current != null && elapsed >= step)
             {
                 elapsed -= step;
