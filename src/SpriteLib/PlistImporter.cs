@@ -40,8 +40,7 @@ namespace SpriteLib
 				
 				++j;
 				XmlNode valueNode = xmlDict.ChildNodes.Item(j);
-				object val = ReadValue(valueNode);
-				dict[key] = val;
+				dict[key] = ReadValue(valueNode);
 			}
 			
 			return dict;
@@ -127,8 +126,7 @@ namespace SpriteLib
 			FileInfo finfo = new FileInfo(fileName);
 
 			var dict = this.Read(finfo.FullName) as Dictionary<string, object>;
-			SpriteSheet sheet = FromDict(finfo.Name, dict, finfo.DirectoryName);
-			return sheet;
+			return FromDict(finfo.Name, dict, finfo.DirectoryName);
 		}
 	}
 }

@@ -39,8 +39,7 @@ namespace SpriteLib
 				
 				++j;
 				XmlNode valueNode = xmlDict.ChildNodes.Item(j);
-				object val = ReadValue(valueNode);
-				dict[key] = val;
+				dict[key] = ReadValue(valueNode);
 			}
 			
 			return dict;
@@ -102,8 +101,7 @@ namespace SpriteLib
 		public SpriteSheet ReadSheet(string xml, Texture2D image)
 		{
 			var dict = Read(xml) as Dictionary<string, object>;
-			SpriteSheet sheet = FromDict(dict, image);
-			return sheet;
+			return FromDict(dict, image);
 		}
 	}
 }

@@ -49,8 +49,7 @@ namespace SpriteLib
         internal SpriteFrame GetFrameByName(string name)
         {
 			SpriteFrame sf;
-			var success = this.Cache.TryGetValue(name, out sf);
-			if (success) {
+			if (this.Cache.TryGetValue(name, out sf)) {
 				return sf;
 			}
             foreach (var sheet in Sheets.Values)
