@@ -25,7 +25,7 @@ public static class Configuration {
         return DeviceLanguage;
     }
     private static string FindDeviceLanguage() {
-        string languageCode = "en"; ;
+        string languageCode = "en";
         string languageCountry = "<NONE>";
         try {
             var androidJavaClass = new AndroidJavaClass("java/util/Locale");

@@ -20,7 +20,6 @@ public class DeviceResolution {
         return new Vector2(x, v.y);
     }
     public Rect GetScreeenRectInGameScreen() {
-        var r = new Rect((GameScreenWidth - ScreenWidth) / 2, (GameScreenHeight - ScreenHeight) / 2, ScreenWidth, ScreenHeight);
-        return r;
+        return new Rect((GameScreenWidth - ScreenWidth) / 2, (GameScreenHeight - ScreenHeight) / 2, ScreenWidth, ScreenHeight);
     }
 }

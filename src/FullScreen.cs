@@ -6,10 +6,7 @@ public class FullScreen : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
 
-		RectTransform rt;
-		
-		rt = this.GetComponent<RectTransform>();
-		rt.sizeDelta = new Vector2(Configuration.Resolution.ScreenWidth, Configuration.Resolution.ScreenHeight);
+		this.GetComponent<RectTransform>().sizeDelta = new Vector2(Configuration.Resolution.ScreenWidth, Configuration.Resolution.ScreenHeight);
 		
 	}
 }
