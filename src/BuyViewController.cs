@@ -97,7 +97,7 @@ public class BuyViewController : MonoBehaviour {
 		Trackers.Clear ();
 
 		foreach (var p in packs) {
-			var tracker = Instantiate (ProgressTrackObject) as PackProgressTracker;
+			var tracker = Instantiate (ProgressTrackObject);
 			tracker.transform.SetParent (ProgressTrackObject.transform.parent);
 			tracker.gameObject.SetActive (true);
 			tracker.Init (p);

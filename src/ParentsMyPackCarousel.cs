@@ -102,7 +102,7 @@ public class ParentsMyPackCarousel : MonoBehaviour
 	
 	private void CreateCarouselItem(GameObject parent, Pack pack, int index)
 	{
-		GameObject item = Instantiate(CarouselItem) as GameObject;
+		GameObject item = Instantiate(CarouselItem);
 		Image itemObjectImage = item.transform.Find("Banner").GetComponent<Image>();
 
 		item.transform.SetParent(parent.transform, false);

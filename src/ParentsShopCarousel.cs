@@ -144,7 +144,7 @@ public class ParentsShopCarousel : MonoBehaviour
 			instance.transform.Find("ShopBanner").GetComponent<UnityEngine.UI.Image>().sprite = item.shopBannerSprite;
 			instance.transform.Find("ShopDescription").GetComponent<UnityEngine.UI.Text>().text = item.description;
 			instance.transform.Find("More").Find("Image").Find("Price").GetComponent<UnityEngine.UI.Text>().text = item.price;
-			AddListener(instance.transform.Find("Frame").GetComponent<UnityEngine.UI.Button>() as UnityEngine.UI.Button, i);
+			AddListener(instance.transform.Find("Frame").GetComponent<UnityEngine.UI.Button>(), i);
 			i++;
 		}
 
