@@ -58,7 +58,7 @@ public class DMOAsset {
 
 	internal static DMOAsset ReadFromDictionary(Dictionary<string, object> dic){
 
-        var asset = new DMOAsset
+        return new DMOAsset
         {
         assetName = dic.Get("asset"),
         userAssetType = dic.Get("assetType"),
@@ -73,6 +73,5 @@ public class DMOAsset {
         extractToSubdirectory = dic.Get<bool>("extractToSubdirectory"),
         url = dic.Get("url")
         };
-		return asset;
 	}	
 }

@@ -97,9 +97,7 @@ public class Pack
 		int green = int.Parse(split[1]);
 		int blue = int.Parse(split[2]);
 		
-		Color col = new Color(red/255f, green/255f, blue/255f);
-		
-		return col;
+		return new Color(red/255f, green/255f, blue/255f);
 	}
 
 	public static string GetDMOAnalyticsId(string packID)

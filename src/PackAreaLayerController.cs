@@ -122,8 +122,7 @@ public class PackAreaLayerController : SceneMonoSingleton<PackAreaLayerControlle
     
     } else {
     
-      PackShopItem pack_to_buy = CoreData.PackShopItems.FirstOrDefault(psi => psi.packId == pack.link_pack);
-      ParentsAreaLayer.PackToBuy = pack_to_buy;
+      ParentsAreaLayer.PackToBuy = CoreData.PackShopItems.FirstOrDefault(psi => psi.packId == pack.link_pack);
 
       var dictionary = new System.Collections.Generic.Dictionary<string, object>();
       dictionary.Add("button_pressed", "store_gamescroll");

@@ -344,8 +344,7 @@ public class PackManager : AppMonoSingleton<PackManager> {
 		if (!File.Exists(imagePath)) {
 			return null;
 		}
-		var imageSprite = SpriteUtils.CreateSprite(File.ReadAllBytes(imagePath));
-		return imageSprite;
+		return SpriteUtils.CreateSprite(File.ReadAllBytes(imagePath));
 	}
 
 	#region iOS payments

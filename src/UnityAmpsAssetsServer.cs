@@ -16,18 +16,13 @@ public class UnityAmpsAssetsServer : AssetsServer {
 	}
 
 	string GetFileCodeForPack(string packId){
-		string fileName = packId.Replace ("Disney.Calbevo.Packs.", string.Empty).Replace(".zip", string.Empty) + "_"
+		return packId.Replace ("Disney.Calbevo.Packs.", string.Empty).Replace(".zip", string.Empty) + "_"
 			+ Configuration.GetLanguage() + "_"
 				+ Configuration.GetResourceResolutionAsString ();
-
-		return fileName;
 	}
 
 	public override DownloadRequestOperation DownloadPack(string packId, string targetFilePath) {
-		string fileName = GetFileCodeForPack(packId);
-
-		DownloadRequestOperation request = new UnityAmpsDownloadRequestOperation(AmpsAssetManager, fileName, targetFilePath);
-		return request;
+		return new UnityAmpsDownloadRequestOperation(AmpsAssetManager, GetFileCodeForPack(packId), targetFilePath);
 	}
 	
 	public override IEnumerator GetShopItems(MonoBehaviour context, Action<List<PackShopItem>, List<Bundle>, List<HomeMessage>> OnMenuPacksDownloaded, Action<float> reportProgressCallback) {
@@ -172,16 +167,14 @@ public class UnityAmpsAssetsServer : AssetsServer {
 			Directory.CreateDirectory (infoPath);
 		}
 		var packsAssetName = string.Format("packs_{0}_normal",Configuration.GetLanguage());
-		var cor1 = DownloadAssetAndUnzip (packsAssetName, infoPath);
-		yield return context.StartCoroutine (cor1);
+		yield return context.StartCoroutine (DownloadAssetAndUnzip (packsAssetName, infoPath));
 
 		if(reportProgressCallback != null){
 			reportProgressCallback(0.5f);
 		}
 
 		var bundlesAssetName = string.Format("bundles_{0}_normal",Configuration.GetLanguage());
-		var cor2 = DownloadAssetAndUnzip (bundlesAssetName, infoPath);
-		yield return context.StartCoroutine (cor2);
+		yield return context.StartCoroutine (DownloadAssetAndUnzip (bundlesAssetName, infoPath));
 	}
 	
 	IEnumerator DownloadAssetAndUnzip (string assetName, string folder)
