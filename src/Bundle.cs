@@ -127,9 +127,9 @@ public class Bundle
 
         bundle.PackShopItems = new List<PackShopItem>();
         string[] packIds = jsonBundle["packs"] as string[];
-        foreach (string jbp in packIds)   // jsonBundlePack (?)
+        foreach (string packId in packIds)
         {
-            PackShopItem packShopItem = CoreData.PackShopItems.FirstOrDefault(psi =>  psi.packId == jbp);
+            PackShopItem packShopItem = CoreData.PackShopItems.FirstOrDefault(psi =>  psi.packId == packId);
             if (packShopItem != null)
                 bundle.PackShopItems.Add(packShopItem);
         }

@@ -123,20 +123,20 @@ public class PackAreaCarouselController : MonoBehaviour
 	PackShopItem GetLinkingPack() {
 		if(ParentsAreaLayer.CheckInternetConnected()) {
 			// Sort packs by their id so they don't show in random order.
-			List<PackShopItem> tempList = new List<PackShopItem>(CoreData.PackShopItems);
-			tempList.Sort((a, b) => a.packId.CompareTo(b.packId));
+			List<PackShopItem> sortedItems = new List<PackShopItem>(CoreData.PackShopItems);
+			sortedItems.Sort((a, b) => a.packId.CompareTo(b.packId));
 		
 			// The active pack is a linking pack for another pack.
-			foreach(PackShopItem item in tempList) {
+			foreach(PackShopItem item in sortedItems) {
 				if(item.packId == ChildManager.CurrentChild.CurrentPack.packId && item.linkedPacks != null) {
 					// Loop the linked packs and see if they should be shown.
-					foreach(var tlink in item.linkedPacks) {
-						if(tlink == null) {
+					foreach(var linkedPackId in item.linkedPacks) {
+						if(linkedPackId == null) {
 							continue;
 						}
 						// If the pack is null it means that it isn't currently visible in the Pack Area so it should be displayed as a link.
-						Pack packIsVisible = CoreData.Packs.FirstOrDefault(p => p.packId == tlink);
-						PackShopItem itemIsVisible = CoreData.PackShopItems.FirstOrDefault(p => p.packId == tlink);
+						Pack packIsVisible = CoreData.Packs.FirstOrDefault(p => p.packId == linkedPackId);
+						PackShopItem itemIsVisible = CoreData.PackShopItems.FirstOrDefault(p => p.packId == linkedPackId);
 						if(packIsVisible == null && itemIsVisible != null) {
 							return itemIsVisible;
 						}

@@ -283,8 +283,8 @@ public class PackManager : AppMonoSingleton<PackManager> {
 		}
 
 		var jsonText = File.ReadAllText(packJSONPath);
-		var fileReaded = new JsonReader(jsonText);
-		var objContent = fileReaded.Deserialize<Dictionary<string, object>>();
+		var jsonReader = new JsonReader(jsonText);
+		var objContent = jsonReader.Deserialize<Dictionary<string, object>>();
 		var pack = Pack.ReadPack(objContent, packPath);
 		pack.packId = packName;
 		pack.isDefault = isDefault;
@@ -709,8 +709,8 @@ public class PackManager : AppMonoSingleton<PackManager> {
 		contentPath = Path.Combine(contentPath, "content.json");
 
 		var jsonText = File.ReadAllText(contentPath);
-		var fileReaded = new JsonReader(jsonText);
-		var objContent = fileReaded.Deserialize<Dictionary<string, object>>();
+		var jsonReader = new JsonReader(jsonText);
+		var objContent = jsonReader.Deserialize<Dictionary<string, object>>();
 
 		if (content.Type == "story") {
 			return null;

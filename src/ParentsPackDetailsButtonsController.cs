@@ -36,9 +36,9 @@ public class ParentsPackDetailsButtonsController : MonoBehaviour
 		}
 	}
 	
-	private GameObject GetGameObjectForButton(Buttons VisibleButton)
+	private GameObject GetGameObjectForButton(Buttons button)
 	{		
-		switch (VisibleButton)
+		switch (button)
 		{
 		    case Buttons.Install: return InstallButton;
 		    case Buttons.Installed: return InstalledButton;

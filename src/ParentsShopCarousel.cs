@@ -53,12 +53,12 @@ public class ParentsShopCarousel : MonoBehaviour
 			ShopItems = ShopManager.Instance.ShopItems;
 		}
 
-		List<Bundle> temp = ShopItems.Where(b=>b.price == null).ToList();
-		if (temp.Count > 0)
+		List<Bundle> unpriced = ShopItems.Where(b=>b.price == null).ToList();
+		if (unpriced.Count > 0)
 		{
 			noConnection = true;
 		}
-		foreach (Bundle b in temp)
+		foreach (Bundle b in unpriced)
 		{
 			ShopItems.Remove(b);
 		}

@@ -242,13 +242,13 @@ public class UnityAmpsAssetsServer : AssetsServer {
 
 	public override string GetPackPath (string packName){
 		
-		var tempPack = packName.Replace("Disney.Calbevo.Packs.", string.Empty);
-		return Path.Combine(Configuration.GetPacksDirectory(), tempPack);
+		var folderName = packName.Replace("Disney.Calbevo.Packs.", string.Empty);
+		return Path.Combine(Configuration.GetPacksDirectory(), folderName);
 	}
 	
 	public override string GetPackPath (string packName, string language){
-		var tempPack = packName.Replace("Disney.Calbevo.Packs.", string.Empty);
-		return Path.Combine(Configuration.GetPacksDirectoryWithoutLanguage() + "/" + language, tempPack);
+		var folderName = packName.Replace("Disney.Calbevo.Packs.", string.Empty);
+		return Path.Combine(Configuration.GetPacksDirectoryWithoutLanguage() + "/" + language, folderName);
 	}
 	
 	public override string GetIAPBinding (string id)
