@@ -54,7 +54,7 @@ public class ParentsMyPackCarousel : MonoBehaviour
     public bool IsInstalled(string packId)
     {
         Pack packFound = CoreData.Packs.FirstOrDefault(p => p.packId == packId);
-        return packFound != null != false;
+        return packFound != null;
     }
 
 	private void BuildScrollViewForAvailable()
