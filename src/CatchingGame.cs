@@ -22,11 +22,11 @@ public class CatchingGame : GameModel {
     public string Timer;
     public string Score;
     public float RandomXY(float x, float y) {
-        return (y - x) * (UnityEngine.Random.Range(0, float.MaxValue) / (float)float.MaxValue) + x;
+        return (y - x) * (UnityEngine.Random.Range(0, float.MaxValue) / float.MaxValue) + x;
     }
 
     public float Random01() {
-        return UnityEngine.Random.Range(0, float.MaxValue) / (float)float.MaxValue;
+        return UnityEngine.Random.Range(0, float.MaxValue) / float.MaxValue;
     }
 
     public override void ReadCustomFields(Dictionary<string, object> objContent, Dictionary<string, object>[] levelsArray, string assetPath) {

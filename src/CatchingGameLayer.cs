@@ -250,7 +250,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 
         if (TimeLeft < 1) return;
 
-        GameObject g = (GameObject)Instantiate(FallingItem);
+        GameObject g = Instantiate(FallingItem);
         g.name = "FallingItem";
         g.transform.SetParent(Container, false);
         Vector3 p = g.GetComponent<RectTransform>().anchoredPosition;
@@ -352,7 +352,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
                 {
                     TimeLeft += extraTime;
                     TimeLeft = TimeLeft > CurrentLevel.Time ? CurrentLevel.Time : TimeLeft;
-                    CommonUI.Clock.StartFrom((int)CurrentLevel.Time - TimeLeft);
+                    CommonUI.Clock.StartFrom(CurrentLevel.Time - TimeLeft);
                     PlayClockParticle(particleOrigin, (go.GetComponent<FallingItem>().CatchParticle));
                     if (extraTime < 0)
                         SceneMonoSingleton<SoundManager>.Instance.PlayGameSound("vo_avoid");
@@ -470,7 +470,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     void PlayClockParticle(Vector3 pos, string prt)
     {
 
-        GameObject particle = (GameObject)Instantiate(Particle);
+        GameObject particle = Instantiate(Particle);
         particle.transform.SetParent(Game.transform, false);
         particle.transform.SetAsLastSibling();
         particle.transform.position = pos;
@@ -514,7 +514,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     void PlayParticleAt(Vector3 pos, string prt)
     {
 
-        GameObject particle = (GameObject)Instantiate(Particle);
+        GameObject particle = Instantiate(Particle);
         particle.transform.SetParent(Game.transform, false);
         particle.transform.SetAsLastSibling();
         particle.transform.position = pos;

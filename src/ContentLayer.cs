@@ -579,7 +579,7 @@ public class ContentLayer : MonoBehaviour
 		
         foreach (XAnimation spotAnim in CurrentLevel.SpotAnimations)
         {
-			GameObject go = ( GameObject ) GameObject.Instantiate( SpotAnimationPrefab );
+			GameObject go = GameObject.Instantiate( SpotAnimationPrefab );
             RectTransform rt = go.GetComponent<RectTransform>();
 			go.transform.SetParent( spotAnimationsGO );
             rt.anchoredPosition = spotAnim.Position;
@@ -684,7 +684,7 @@ public class ContentLayer : MonoBehaviour
 	//Custom particle support
 	
 	private void PlayParticleAt( Transform parent, TextAsset asset ) {
-		GameObject particleGO = ( GameObject )Instantiate( Particle ); 
+		GameObject particleGO = Instantiate( Particle ); 
         CustomParticleSystem particle = particleGO.GetComponent<CustomParticleSystem>();
         particleGO.transform.SetParent(parent, false);
 		particleGO.transform.SetAsLastSibling ();
@@ -697,7 +697,7 @@ public class ContentLayer : MonoBehaviour
 	}
 
 	private void PlayParticleAt( Transform parent, string path ) {
-		GameObject particleGO = ( GameObject )Instantiate( Particle ); 
+		GameObject particleGO = Instantiate( Particle ); 
         CustomParticleSystem particle = particleGO.GetComponent<CustomParticleSystem>();
 		particleGO.transform.SetParent(parent, false);
 		particleGO.transform.SetAsLastSibling ();

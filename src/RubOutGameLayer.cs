@@ -487,7 +487,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
 			XAnimation xanim = roi.Animation;
 			if (xanim != null)
 			{
-				GameObject go = Instantiate(RubOutItem) as GameObject;
+				GameObject go = Instantiate(RubOutItem);
 				go.name = xanim.Name;
 				go.transform.SetParent(Game.transform.Find("ItemsContainer"), false);
 
@@ -622,7 +622,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
 		{
             // each cover is judged by its own check points only: without them it stays covered
             eColor = nColor = wColor = sColor = cColor = Color.white;
-            Texture2D maskTex = ((Material)meshRenderer.material).GetTexture("_MaskTex") as Texture2D;
+            Texture2D maskTex = meshRenderer.material.GetTexture("_MaskTex") as Texture2D;
 
 			if (roi.CheckPoints.Count > 0) 
 			{
@@ -636,30 +636,30 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
 				Vector2 ccp = new Vector2(roi.CoverSpritePos.x - width/2, roi.CoverSpritePos.y - height/2);
 
 				Vector2 offset = roi.CheckPoints[0];
-				int x = (int) Mathf.FloorToInt(ccp.x + (offset.x * width));
-				int y = (int) Mathf.FloorToInt(ccp.y + (offset.y *height));
+				int x = Mathf.FloorToInt(ccp.x + (offset.x * width));
+				int y = Mathf.FloorToInt(ccp.y + (offset.y *height));
 
 
 				eColor = maskTex.GetPixel(x, y);
 				
 				offset = roi.CheckPoints[1];
-				x = (int)Mathf.FloorToInt(ccp.x + (offset.x * width));
-				y = (int)Mathf.FloorToInt(ccp.y + (offset.y *height));
+				x = Mathf.FloorToInt(ccp.x + (offset.x * width));
+				y = Mathf.FloorToInt(ccp.y + (offset.y *height));
 				nColor = maskTex.GetPixel(x, y); 
 				
 				offset = roi.CheckPoints[2];
-				x = (int)Mathf.FloorToInt(ccp.x + (offset.x * width));
-				y = (int)Mathf.FloorToInt(ccp.y + (offset.y *height));	
+				x = Mathf.FloorToInt(ccp.x + (offset.x * width));
+				y = Mathf.FloorToInt(ccp.y + (offset.y *height));	
 				wColor = maskTex.GetPixel(x, y);
 				
 				offset = roi.CheckPoints[3];
-				x = (int)Mathf.FloorToInt(ccp.x + (offset.x * width));
-				y = (int)Mathf.FloorToInt(ccp.y + (offset.y *height));	
+				x = Mathf.FloorToInt(ccp.x + (offset.x * width));
+				y = Mathf.FloorToInt(ccp.y + (offset.y *height));	
 				sColor = maskTex.GetPixel(x, y);
 				
 				offset = roi.CheckPoints[4];
-				x = (int)Mathf.FloorToInt(ccp.x + (offset.x * width));
-				y = (int)Mathf.FloorToInt(ccp.y + (offset.y *height));
+				x = Mathf.FloorToInt(ccp.x + (offset.x * width));
+				y = Mathf.FloorToInt(ccp.y + (offset.y *height));
 				cColor = maskTex.GetPixel(x, y);
 
 
@@ -771,7 +771,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     /// <param name="pos">Position.</param>
     private void PlayParticleAt(string prt, Vector2 pos)
     {
-        GameObject go = Instantiate(Particle) as GameObject;
+        GameObject go = Instantiate(Particle);
         go.transform.SetParent(CommonUI.transform.parent, false);
         go.transform.SetAsLastSibling();
 

@@ -77,7 +77,7 @@ public class SequenceGame : GameModel
 
         Dictionary<string, object> replay = objContent.Get<Dictionary<string,object>>("replaySprite");
         ReplaySprite   = Path.Combine(assetPath, replay.Get<string>("image"));
-		ReplaySpritePosition = new Vector2((float)replay.Get<float>("x"),(float)replay.Get<float>("y")) * GameJsonUtils.ScaleFactor;
+		ReplaySpritePosition = new Vector2(replay.Get<float>("x"),replay.Get<float>("y")) * GameJsonUtils.ScaleFactor;
 		if( ReplaySpritePosition.x < 542 * GameJsonUtils.ScaleFactor )
 		{
 			//Hard coded to the Very bottom left of the screen if they don't want it at their x. 
