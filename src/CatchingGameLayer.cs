@@ -151,8 +151,6 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     }
 
 	public override void LevelReady(){
-		CatchingLevelModel m = CurrentLevel;
-		
         CommonUI.Score.SetScore(0);
 		
 		base.LevelReady();
@@ -227,7 +225,6 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 
     CatchingGameFallingAnimation GetItemNamed(string name)
     {
-        CatchingLevelModel m = CurrentLevel;
         for (int i = 0; i < CatchingGameModel.fallingItems.Count; i++)
         {
             CatchingGameFallingAnimation r = CatchingGameModel.fallingItems[i];
@@ -426,7 +423,6 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 	}
 	
 	public void TimeUp() {
-		CatchingLevelModel m = CurrentLevel;
 		CancelInvoke("OneSecPassed");
 		CancelInvoke("FallItem");
         CleanIt();

@@ -31,8 +31,7 @@ public class PlacementGame : GameModel {
 
 	public override void ReadCustomFields(Dictionary<string, object> objContent, Dictionary<string, object>[] levelsArray, string assetPath) {
 
-		string scrollClippingRectStr = objContent.Get<string>("scrollClippingRect");
-		ScrollClippingRect = GameJsonUtils.ParseRect(scrollClippingRectStr);
+		ScrollClippingRect = GameJsonUtils.ParseRect(objContent.Get<string>("scrollClippingRect"));
 
 		var foregroundSpriteDict = objContent.Get<Dictionary<string, object>>("foregroundSprite");
 		ForegroundSprite = foregroundSpriteDict.Get<string>("image");
@@ -73,8 +72,7 @@ public class PlacementGame : GameModel {
 
 			string[] targetVector2Strings = content.Get<string[]>("targets");
 			foreach(string targetVector2String in targetVector2Strings) {
-				var t = GameJsonUtils.ParseVector2(targetVector2String);
-				level.targets.Add(t);
+				level.targets.Add(GameJsonUtils.ParseVector2(targetVector2String));
 			}
 
 			if (content.ContainsKey("encourageRate")) {

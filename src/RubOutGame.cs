@@ -70,8 +70,7 @@ public class RubOutGame : GameModel
                     string[] pointsStr = (string[]) jsonItem["checkPoints"];
                     foreach (string point in pointsStr)
                     {
-                        Vector2 pointPos = GameJsonUtils.ParseVectorNoScaling(point);
-                        item.CheckPoints.Add(pointPos);
+                        item.CheckPoints.Add(GameJsonUtils.ParseVectorNoScaling(point));
                     }
                 }
 

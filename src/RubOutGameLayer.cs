@@ -423,8 +423,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
                 Color dst = dstPixels[dst_i];
 
                 // Composite formula:
-                Color blend = Blend(ref src, ref dst);
-                dstPixels[dst_i] = blend;
+                dstPixels[dst_i] = Blend(ref src, ref dst);
             }
         }
 
@@ -450,9 +449,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
         float minY = Mathf.Max(p.yMin, q.yMin);
         float maxY = Mathf.Min(p.yMax, q.yMax);
 
-        Rect r = Rect.MinMaxRect(minX, minY, maxX, maxY);
-
-        return r;
+        return Rect.MinMaxRect(minX, minY, maxX, maxY);
     }
 
     /// <returns>The blend.</returns>
@@ -462,13 +459,11 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     {
         float alpha = src.a + dst.a * (1 - src.a);
 
-        Color r = (alpha == 0) ? new Color() : new Color(
+        return (alpha == 0) ? new Color() : new Color(
 				(src.r * src.a + dst.r * dst.a * (1 - src.a)) / alpha,
 				(src.g * src.a + dst.g * dst.a * (1 - src.a)) / alpha,
 				(src.b * src.a + dst.b * dst.a * (1 - src.a)) / alpha,
                 alpha);
-        
-        return r;
     }
     
     public void SetupLevel()
@@ -762,9 +757,7 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     private static Vector2 Cocos2DToScreenPosition(Vector2 pos)
     {
         Vector2 screenCenter = new Vector2(Configuration.Resolution.GameScreenWidth, Configuration.Resolution.GameScreenHeight);
-        Vector2 res = pos - screenCenter/2;
-        
-        return res;
+        return pos - screenCenter/2;
     }
     
     /// <param name="prt">Prt.</param>

@@ -211,7 +211,6 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
 
     if (SequenceItems != null) {
       while (SequenceItems.Count > 0) {
-        XAnimation temp = SequenceItems[0];
         SequenceItems.RemoveAt(0);
       }
       
@@ -249,8 +248,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     if (LevelLengthDifferentTo(LevelNum, LastLevelNum)) {
       if (IconBacks != null) {
         while (IconBacks.Count > 0) {
-          GameObject temp = IconBacks[0];
-          GameObject.Destroy(temp);
+          GameObject.Destroy(IconBacks[0]);
           IconBacks.RemoveAt(0);
         }
         
@@ -296,7 +294,6 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
 
     if (SequenceItems != null) {
       while (SequenceItems.Count > 0) {
-        XAnimation temp = SequenceItems[0];
         SequenceItems.RemoveAt(0);
       }
       
@@ -313,8 +310,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     if (LevelLengthDifferentTo(LevelNum, LastLevelNum)) {
       if (IconBacks != null) {
         while (IconBacks.Count > 0) {
-          GameObject temp = IconBacks[0];
-          GameObject.Destroy(temp);
+          GameObject.Destroy(IconBacks[0]);
           IconBacks.RemoveAt(0);
         }
         

@@ -238,8 +238,7 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 				tempList.Add (i);		
 			}
 		}
-		num = tempList [UnityEngine.Random.Range (0, tempList.Count)];
-		return num;
+		return tempList [UnityEngine.Random.Range (0, tempList.Count)];
 	}
 
 	private List<int> GetAvailablePositions(WhackLevelModel lvl)
