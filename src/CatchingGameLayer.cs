@@ -56,18 +56,18 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     void LoadSounds()
     {
         int vo_encIndex = 1;
-        string[] vo_encKeys = { "vo_avoid", "vo_points", "vo_timer", "vo_intro", "vo_help", "vo_end", "clockEndSound" };
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[0], CatchingGameModel.vo_avoid));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[1], CatchingGameModel.vo_points));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[2], CatchingGameModel.vo_timer));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[3], CatchingGameModel.vo_intro));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[4], CatchingGameModel.vo_help));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[5], CatchingGameModel.vo_end));
-        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(vo_encKeys[6], CatchingGameModel.ClockEndSound));
+        string[] soundKeys = { "vo_avoid", "vo_points", "vo_timer", "vo_intro", "vo_help", "vo_end", "clockEndSound" };
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[0], CatchingGameModel.vo_avoid));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[1], CatchingGameModel.vo_points));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[2], CatchingGameModel.vo_timer));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[3], CatchingGameModel.vo_intro));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[4], CatchingGameModel.vo_help));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[5], CatchingGameModel.vo_end));
+        StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound(soundKeys[6], CatchingGameModel.ClockEndSound));
         
-        foreach (string i in CatchingGameModel.vo_encourage)
+        foreach (string path in CatchingGameModel.vo_encourage)
         {
-            StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound("vo_encourage" + vo_encIndex, i));
+            StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.LoadGameSound("vo_encourage" + vo_encIndex, path));
             vo_encIndex++;
         }
     }
@@ -114,11 +114,11 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         yield return new WaitForEndOfFrame();
 
         //Catcher
-        foreach (AnimationUnit b in CatchingGameModel.CatcherAnimation.Animations.Values){
-            AnimationUnit resultUnit = CatchingGameModel.CatcherAnimation.GetAnimationByName(b.AnimationName);
+        foreach (AnimationUnit unit in CatchingGameModel.CatcherAnimation.Animations.Values){
+            AnimationUnit resultUnit = CatchingGameModel.CatcherAnimation.GetAnimationByName(unit.AnimationName);
             //populate the animation
             AnimationDefinition animDefinition = resultUnit.AnimationDefinition;
-            CatcherAnimR.AddAnimation(b.AnimationName, animDefinition);
+            CatcherAnimR.AddAnimation(unit.AnimationName, animDefinition);
         }
         
         StartCoroutine(SceneMonoSingleton<SoundManager>.Instance.StreamBackgroundMusicFromFile(CatchingGameModel.Music));
@@ -211,13 +211,13 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     int GetItemNumber()
     {
         CatchingLevelModel m = CurrentLevel;
-        int r = (int)CatchingGameModel.RandomXY(0, m.fallingItems.Count);
+        int index = (int)CatchingGameModel.RandomXY(0, m.fallingItems.Count);
 
-        Dictionary<string, object> o = m.fallingItems[r];
+        Dictionary<string, object> itemData = m.fallingItems[index];
         
-        if (o.Get<float>("chanceOfPlaying") > CatchingGameModel.Random01())
+        if (itemData.Get<float>("chanceOfPlaying") > CatchingGameModel.Random01())
         {
-            return r;
+            return index;
         }
 
         return GetItemNumber();
@@ -227,9 +227,9 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
     {
         for (int i = 0; i < CatchingGameModel.fallingItems.Count; i++)
         {
-            CatchingGameFallingAnimation r = CatchingGameModel.fallingItems[i];
-            if (name == r.Name) {
-                return r;
+            CatchingGameFallingAnimation item = CatchingGameModel.fallingItems[i];
+            if (name == item.Name) {
+                return item;
             };
         }
         return null;
@@ -237,11 +237,11 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 	
 	public void FallItem() {
         CatchingLevelModel m = CurrentLevel;
-        float rt = CatchingGameModel.RandomXY(m.MinFallDelay, m.MaxFallDelay);
+        float delay = CatchingGameModel.RandomXY(m.MinFallDelay, m.MaxFallDelay);
 
         if (IsPaused)
         {
-            Invoke("FallItem", rt);
+            Invoke("FallItem", delay);
             return;
         }
 
@@ -274,12 +274,12 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         SpriteLib.UguiAnimationRenderer anim = g.transform.GetComponent<UguiAnimationRenderer>();
         cga.LoadAnimation();
 
-        foreach (AnimationUnit b in cga.Animations.Values)
+        foreach (AnimationUnit unit in cga.Animations.Values)
         {
-            AnimationUnit resultUnit = cga.GetAnimationByName(b.AnimationName);
+            AnimationUnit resultUnit = cga.GetAnimationByName(unit.AnimationName);
             //populate the animation
             AnimationDefinition animDefinition = resultUnit.AnimationDefinition;
-            anim.AddAnimation(b.AnimationName, animDefinition);
+            anim.AddAnimation(unit.AnimationName, animDefinition);
         }
 
         anim.PlayAnimation("idle", null);
@@ -287,7 +287,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
 
         FallingItemsList.Add(g);
         
-        Invoke("FallItem",  rt);
+        Invoke("FallItem",  delay);
 	}
 
     public void Update() {
@@ -463,7 +463,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         CatchingRect.anchoredPosition = p;
     }
 
-    void PlayClockParticle(Vector3 pos, string prt)
+    void PlayClockParticle(Vector3 pos, string particlePath)
     {
 
         GameObject particle = Instantiate(Particle);
@@ -471,9 +471,9 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         particle.transform.SetAsLastSibling();
         particle.transform.position = pos;
 
-        if (File.Exists(prt))
+        if (File.Exists(particlePath))
         {
-            particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(prt));
+            particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(particlePath));
         }
         else
         {
@@ -507,7 +507,7 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         } while (timePassed < totalTime);
     }
 
-    void PlayParticleAt(Vector3 pos, string prt)
+    void PlayParticleAt(Vector3 pos, string particlePath)
     {
 
         GameObject particle = Instantiate(Particle);
@@ -515,9 +515,9 @@ public class CatchingGameLayer : ContentLayer, IBeginDragHandler, IDragHandler, 
         particle.transform.SetAsLastSibling();
         particle.transform.position = pos;
 
-        if (File.Exists(prt))
+        if (File.Exists(particlePath))
         {
-            particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(prt));
+            particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(particlePath));
         } else {
             Destroy(particle);
             return;

@@ -33,7 +33,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
   
   Transform                 replayButton;
     
-  bool                      StuffLoaded                       =   false;
+  bool                      LevelItemsLoaded                  =   false;
   
   SequenceGame SequenceGameModel {
     get {
@@ -185,7 +185,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     CommonUI.Clock.LoadFrames();
 
     CommonUI.ShowProgressBar(FadeDuration);
-    yield return StartCoroutine(LoadStuff());
+    yield return StartCoroutine(LoadLevelItems());
 
     CommonUI.ShowProgressBar(1f);
     yield return new WaitForEndOfFrame();
@@ -194,12 +194,12 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     CommonUI.HideProgressBar();
   }
 
-  IEnumerator LoadStuff() {
-    if (StuffLoaded) {
+  IEnumerator LoadLevelItems() {
+    if (LevelItemsLoaded) {
       yield break;
     }
     
-    StuffLoaded = true;
+    LevelItemsLoaded = true;
 
     if (LevelItemsDifferentTo(LevelNum, LastLevelNum) && LastLevelNum >= 0 && LastLevelNum != LevelNum) {
       SequenceLevelModel model = (SequenceLevelModel)Model.Levels[LastLevelNum];
@@ -365,19 +365,19 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     }
     
     Icons = new List<int>();
-    List<int> tempIndex = new List<int>();
+    List<int> unusedItems = new List<int>();
 
 
     for (int i = 0; i < CurrentLevel.SequenceLength; i++) {
-      if (tempIndex.Count <= 0) {
+      if (unusedItems.Count <= 0) {
         for (int j = 0; j < CurrentLevel.SequenceItems.Count; j++) {
-          tempIndex.Add(j);
+          unusedItems.Add(j);
         }
       }
-      int l = UnityEngine.Random.Range(0, int.MaxValue);
-      int n = (l % tempIndex.Count);
-      int selectedVal = tempIndex[n];
-      tempIndex.RemoveAt(n);
+      int random = UnityEngine.Random.Range(0, int.MaxValue);
+      int index = (random % unusedItems.Count);
+      int selectedVal = unusedItems[index];
+      unusedItems.RemoveAt(index);
 
       TargetSequence.Add(selectedVal);
 
@@ -414,13 +414,13 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     StartPlayback();
   }
 
-  void ShowIcon(int num) {    
-    Image iconImage = IconBacks[num].transform.Find("Icon").GetComponent<Image>();
+  void ShowIcon(int index) {    
+    Image iconImage = IconBacks[index].transform.Find("Icon").GetComponent<Image>();
     RunAction(iconImage, Fade.In);
   }
   
-  void HideIcon(int num) {
-    Image iconImage = IconBacks[num].transform.Find("Icon").GetComponent<Image>();
+  void HideIcon(int index) {
+    Image iconImage = IconBacks[index].transform.Find("Icon").GetComponent<Image>();
     RunAction(iconImage, Fade.Out);
   }
   
@@ -444,13 +444,13 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
       
       CancelInvoke("PlaySequence");
     } else {
-      int num = TargetSequence[SequenceNum];
-      UguiAnimationRenderer ar = Items[num].GetComponent<UguiAnimationRenderer>();
+      int itemIndex = TargetSequence[SequenceNum];
+      UguiAnimationRenderer ar = Items[itemIndex].GetComponent<UguiAnimationRenderer>();
       ar.PlayAnimation("actionA");
 
-      PlayParticleAt(num, true);
+      PlayParticleAt(itemIndex, true);
 
-      SoundManager.Instance.PlayGameSound("actionA_" + Items[num].name);
+      SoundManager.Instance.PlayGameSound("actionA_" + Items[itemIndex].name);
       ShowIcon(SequenceNum);
       SequenceNum++;
     }
@@ -527,12 +527,12 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     StartCoroutine(GameOver());
   }
 
-  void PlayParticleAt(int index, bool val) {
+  void PlayParticleAt(int index, bool right) {
     GameObject go = GameObject.Instantiate(Particle);
     go.transform.SetParent(Items[index].transform, false);
     go.transform.SetAsLastSibling();
     
-    if (val) {
+    if (right) {
       if (System.IO.File.Exists(SequenceGameModel.RightParticles)) {
         go.GetComponent<CustomParticleSystem>().InitWithByteArray(System.IO.File.ReadAllBytes(SequenceGameModel.RightParticles));
       } else {

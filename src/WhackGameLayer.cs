@@ -94,13 +94,13 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 		base.LevelReady();
 	}
 
-	private void PlayParticleAt(GameObject origin, bool val)
+	private void PlayParticleAt(GameObject origin, bool hit)
 	{
 		var particle = Instantiate(Particle);
 		var game = transform.Find("Game");
 		particle.transform.SetParent(game,false);
 		particle.transform.SetAsLastSibling();
-		if(val){
+		if(hit){
 			particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(WhackGameModel.ParticleHit));
 		}else{
 			particle.GetComponent<CustomParticleSystem>().InitWithByteArray(File.ReadAllBytes(WhackGameModel.ParticleMiss));
@@ -178,12 +178,12 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 		var lvl = CurrentLevel;
 		var ap = GetAvailablePositions (lvl);
 		if (ap.Count > 0) {
-			var num = UnityEngine.Random.Range (0, ap.Count);
-			var num2 = ap [num];
-			AvailablePos.Remove (num2);
-			var wp = lvl.Positions [num2];
-			num = GetRandomAllowedItem (num, wp);
-			var moleData = wp.Items [num];
+			var index = UnityEngine.Random.Range (0, ap.Count);
+			var positionIndex = ap [index];
+			AvailablePos.Remove (positionIndex);
+			var wp = lvl.Positions [positionIndex];
+			index = GetRandomAllowedItem (index, wp);
+			var moleData = wp.Items [index];
 
 			var anim = WhackGameModel.Items.FirstOrDefault (item => item.Name == (string) moleData["name"]);
 			var go = Instantiate (MoleAnimationPrefab);
@@ -199,7 +199,7 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 			}
 			var mole = new Mole {
 				GameObject = go,
-				Tag = num2,
+				Tag = positionIndex,
 				UserObject = moleData,
 				Anim = anim,
 				Position = new Vector2(wp.Position.x,wp.Position.y)
@@ -217,9 +217,9 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 		}
 	}
 
-	private int GetRandomAllowedItem(int num, WhackPosition wp)
+	private int GetRandomAllowedItem(int index, WhackPosition wp)
 	{
-		var tempList = new List<int>();
+		var allowedItems = new List<int>();
 		for (var i = 0; i < wp.Items.Count; i++) {
 			var empty = true;
 			var item = wp.Items [i];
@@ -235,10 +235,10 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 				}
 			}
 			if (empty) {
-				tempList.Add (i);		
+				allowedItems.Add (i);		
 			}
 		}
-		return tempList [UnityEngine.Random.Range (0, tempList.Count)];
+		return allowedItems [UnityEngine.Random.Range (0, allowedItems.Count)];
 	}
 
 	private List<int> GetAvailablePositions(WhackLevelModel lvl)
@@ -501,12 +501,12 @@ public class WhackGameLayer : ContentLayer, IPointerDownHandler
 				if (AvailablePos.Count > 0)
 				{
 					var ind = UnityEngine.Random.Range(0, AvailablePos.Count);
-					var i = AvailablePos[ind];
+					var positionIndex = AvailablePos[ind];
 					AvailablePos.RemoveAt(ind);
 					for (var j = 0; j < Moles.Count; j++)
 					{
 						var moleInLoop = Moles[j];
-						if (moleInLoop.Tag == i)
+						if (moleInLoop.Tag == positionIndex)
 						{
 							this.BringMoleOn(moleInLoop);
 						}
