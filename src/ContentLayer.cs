@@ -113,9 +113,9 @@ public class ContentLayer : MonoBehaviour
         } else if( action == CommonUIController.UIActions.GoToStickers ){
 			SpriteLib.SpriteCache.Instance.Sheets.Clear();
             SoundManager.Instance.PlaySound((int)SoundEffectType.UI_Purchase);
-            List<Content> stickers = ChildManager.CurrentChild.CurrentPack.Content.ToList();
+            List<Content> packContent = ChildManager.CurrentChild.CurrentPack.Content.ToList();
 			string loadLevelName = "GameSticker";
-			var items = from cc in stickers
+			var items = from cc in packContent
 				where PackAreaLayerController.GetSceneForGameType(cc.Type) == loadLevelName
 					select cc;
 			var cont = items.FirstOrDefault ();
@@ -429,12 +429,12 @@ public class ContentLayer : MonoBehaviour
 			PlayVO("vo_help");
 		}
 		
-		var tx = ChildManager.CurrentChild.CurrentContent.DMOAnalyticsType;
+		var analyticsType = ChildManager.CurrentChild.CurrentContent.DMOAnalyticsType;
 		var dataDetails = new Dictionary<string, object>();
 		dataDetails.Add("context", ChildManager.CurrentChild.CurrentContent.Pack.DMOAnalyticsId );
 		dataDetails.Add("player_id", ChildManager.CurrentChild.IdNum);
-		dataDetails.Add ("action", "start_" + (tx.Equals("video") ? tx : "game"));
-		dataDetails.Add("type", tx);
+		dataDetails.Add ("action", "start_" + (analyticsType.Equals("video") ? analyticsType : "game"));
+		dataDetails.Add("type", analyticsType);
 		dataDetails.Add("message", ChildManager.CurrentChild.CurrentContent.DMOAnalyticsId);
 		dataDetails.Add("level", LevelSelected);
 		DMOAnalytics.SharedAnalytics.LogAnalyticsEventWithContext("game_action", dataDetails);

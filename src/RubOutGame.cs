@@ -35,8 +35,8 @@ public class RubOutGame : GameModel
 
             levelObj.EncourageRate = jsonLevelObject.Get<int>("encourageRate");
 
-            Dictionary<string, object>[] jsonAnswerAreas = (Dictionary<string, object>[]) jsonLevelObject["items"];
-            foreach (Dictionary<string, object> jsonItem in jsonAnswerAreas)
+            Dictionary<string, object>[] jsonItems = (Dictionary<string, object>[]) jsonLevelObject["items"];
+            foreach (Dictionary<string, object> jsonItem in jsonItems)
             {
                 var jsonSpriteObject = jsonItem.Get<Dictionary<string, object>>("coverSprite");
                 

@@ -660,29 +660,29 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
 
 			}
 
-            int num = 0;
+            int clearedPoints = 0;
             if (eColor.a * 255 < 20)
             {
-                num++;               
+                clearedPoints++;               
             }
             if (nColor.a * 255 < 20)
             {
-                num++;               
+                clearedPoints++;               
             }
             if (wColor.a * 255 < 20)
             {
-                num++;               
+                clearedPoints++;               
             }
             if (sColor.a * 255 < 20)
             {
-                num++; 
+                clearedPoints++; 
             }
             if (cColor.a * 255 < 20)
             {
-                num++;              
+                clearedPoints++;              
             }
 
-            if (num >= 5)
+            if (clearedPoints >= 5)
             {
                 if (Model.vo_encourage.Count > 0 && ItemsToClear > 1)
                 {
@@ -756,13 +756,13 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
     /// <param name="pos">Position.</param>
     private static Vector2 Cocos2DToScreenPosition(Vector2 pos)
     {
-        Vector2 screenCenter = new Vector2(Configuration.Resolution.GameScreenWidth, Configuration.Resolution.GameScreenHeight);
-        return pos - screenCenter/2;
+        Vector2 screenSize = new Vector2(Configuration.Resolution.GameScreenWidth, Configuration.Resolution.GameScreenHeight);
+        return pos - screenSize/2;
     }
     
-    /// <param name="prt">Prt.</param>
+    /// <param name="path">Path.</param>
     /// <param name="pos">Position.</param>
-    private void PlayParticleAt(string prt, Vector2 pos)
+    private void PlayParticleAt(string path, Vector2 pos)
     {
         GameObject go = Instantiate(Particle);
         go.transform.SetParent(CommonUI.transform.parent, false);
@@ -773,9 +773,9 @@ public class RubOutGameLayer : ContentLayer, UnityEngine.EventSystems.IDragHandl
         go.transform.position = posn;
 
         CustomParticleSystem cps = go.GetComponent<CustomParticleSystem>();
-        if (System.IO.File.Exists(prt))
+        if (System.IO.File.Exists(path))
         {
-            go.GetComponent<CustomParticleSystem>().InitWithByteArray(System.IO.File.ReadAllBytes(prt));
+            go.GetComponent<CustomParticleSystem>().InitWithByteArray(System.IO.File.ReadAllBytes(path));
         }
         else
         {
