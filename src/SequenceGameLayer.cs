@@ -184,7 +184,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
     CommonUI.ShowProgressBar(0.25f);
     CommonUI.Clock.LoadFrames();
 
-    CommonUI.ShowProgressBar(FadeDuration);
+    CommonUI.ShowProgressBar(0.3f);
     yield return StartCoroutine(LoadLevelItems());
 
     CommonUI.ShowProgressBar(1f);
@@ -242,7 +242,7 @@ public class SequenceGameLayer : ContentLayer, IPointerDownHandler, IPointerUpHa
       yield return new WaitForEndOfFrame();
 
       loadedAnimationsCount++;
-      CommonUI.ShowProgressBar(FadeDuration + ((float)loadedAnimationsCount/(float)CurrentLevel.SequenceItems.Count) * 0.7f);
+      CommonUI.ShowProgressBar(0.3f + ((float)loadedAnimationsCount/(float)CurrentLevel.SequenceItems.Count) * 0.7f);
     }
     
     if (LevelLengthDifferentTo(LevelNum, LastLevelNum)) {
